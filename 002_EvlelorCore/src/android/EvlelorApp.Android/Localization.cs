@@ -1,0 +1,9 @@
+using Evlelor.Core;
+
+namespace Evlelor.App
+{
+	public static class Localization
+	{
+		public static string str_официанту = "официанту";
+	}
+}

@@ -1,0 +1,9 @@
+using System.Threading;
+using System.Data.Common;
+
+namespace Evlelor.Core
+{
+	public static class Synchronizer{		
+		public static ReaderWriterLockSlim ModalDialogsLock = new ReaderWriterLockSlim ();
+	}
+}

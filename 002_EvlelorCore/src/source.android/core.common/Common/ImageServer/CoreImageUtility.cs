@@ -1,0 +1,8 @@
+namespace Evlelor.Core
+{
+	public class CoreImageUtility
+	{
+		public static string PICTURE_URL_PATTERN {get; set;}
+		
+	}
+}
