@@ -650,7 +650,7 @@ namespace Evlelor.Core
         /// <param name="callBack">Метод, вызываемый после отработки запроса</param>
 		protected static void DoStandartUpdateRequestAsync(NameValueCollection nameValueCollection, string url, Action<JsonObject> callBack)
 		{
-            if (App.Configuration.CONFIGURATION_MODE == App.Configuration.ConfigurationMode.DEBUG)
+            if (App.Configuration.CONFIGURATION_MODE == App.ConfigurationMode.DEVELOPMENT)
             {
                 Console.WriteLine("StandartUpdateRequestAsync to " + url);
             }
@@ -696,7 +696,7 @@ namespace Evlelor.Core
 		{
 			if(response != null)
 			{
-				if (App.Configuration.CONFIGURATION_MODE == App.Configuration.ConfigurationMode.DEBUG)
+				if (App.Configuration.CONFIGURATION_MODE == App.ConfigurationMode.DEVELOPMENT)
 				{
 					Console.Out.WriteLine("response: " + Encoding.UTF8.GetString(response, 0, response.Length));
 				}
@@ -723,7 +723,7 @@ namespace Evlelor.Core
                     else
                     {
 
-                        if (App.Configuration.CONFIGURATION_MODE == App.Configuration.ConfigurationMode.DEBUG)
+                        if (App.Configuration.CONFIGURATION_MODE == App.ConfigurationMode.DEVELOPMENT)
                         {
                             Console.WriteLine(resultJSON["message"].ToString());
                         }

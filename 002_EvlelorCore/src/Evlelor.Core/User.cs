@@ -189,22 +189,22 @@ namespace Evlelor.Core
                 }
             }
 
-            if (reader["baseLon"] != null && reader["baseLon"].ToString() != string.Empty)
+            if (reader["posLon"] != null && reader["posLon"].ToString() != string.Empty)
             {
                 try
                 {
-                    user.PosLon = CoreUtility.GetDoubleFromString(reader["baseLon"].ToString());
+                    user.PosLon = CoreUtility.GetDoubleFromString(reader["posLon"].ToString());
                 }
                 catch (Exception ex)
                 {
                 }
             }
 
-            if (reader["baseLat"] != null && reader["baseLat"].ToString() != string.Empty)
+            if (reader["posLat"] != null && reader["posLat"].ToString() != string.Empty)
             {
                 try
                 {
-                    user.PosLat = CoreUtility.GetDoubleFromString(reader["baseLat"].ToString());
+                    user.PosLat = CoreUtility.GetDoubleFromString(reader["posLat"].ToString());
                 }
                 catch (Exception ex)
                 {

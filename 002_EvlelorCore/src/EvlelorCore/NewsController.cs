@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Json;
-using Evlelor.Common;
 using System.Data.Common;
 
 using Mono.Data.Sqlite;

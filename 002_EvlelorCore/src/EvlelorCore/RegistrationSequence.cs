@@ -34,15 +34,15 @@ namespace Evlelor.Core
 		bool AfterFinishRegistrationEvent ();
 		void RemoveKeyboard ();
 		void ShowSimpleAlert (string alertText);
-		void ShowAlertWithCallback (string title, string alertText, Action action);
+		void ShowAlertWithCallback (string title, string alertText, System.Action action);
 		void ShowLoadingView (string message);
 		void HideLoadingView ();
-		void ReturnInMainThread (Action action);
+		void ReturnInMainThread (System.Action action);
 		void ShowRegTypeBlock (bool animation=true);
 		void ShowNameBlock (bool animation=true);
 		void ShowPhoneBlock (bool animation=true);
 		void ShowSMSConfirmBlock (bool animation=true);
-		void GoFromSMSBlock (Action action);
+		void GoFromSMSBlock (System.Action action);
 		void ShowEmailBlock (bool animation=true);
 		void ShowBirthdateBlock (bool animation=true);
 		void ShowPrivacyPolicyBlock (bool animation=true);
@@ -222,14 +222,14 @@ namespace Evlelor.Core
 				} else if(ClientService.ClientRegStatus == ClientRegStatus.CARD_CONFIRMATION) {
 					RemoteBusinessService.CheckPhone(registrationClientPhone, delegate (RemoteBusinessService.CheckPhoneResult result) 
 					{
-						if(result == RemoteBusinessService.CheckPhoneResult.SUCCESS) {
+						if(result == RemoteBusinessService.CheckPhoneResult.OK) {
 							this.CurrentView.ReturnInMainThread(delegate ()
 							{
 								RemoteBusinessService.RequestRecoverySMS(registrationClientPhone, delegate(RemoteBusinessService.RequestRecoverySMSResult smsResult)
 								{
 									this.CurrentView.ReturnInMainThread(delegate () { this.CurrentView.HideLoadingView();});
 
-									if(smsResult == RemoteBusinessService.RequestRecoverySMSResult.SUCCESS) {
+									if(smsResult == RemoteBusinessService.RequestRecoverySMSResult.OK) {
 										//Все хорошо, направляемся в блок подтверждения SMS
 										this.CurrentView.ReturnInMainThread(delegate () {
 											this.CurrentBlock = Block.ConfirmSMS;
@@ -293,7 +293,7 @@ namespace Evlelor.Core
 				RemoteBusinessService.ConfirmRecoverySMS(registrationClientSMS, delegate(RemoteBusinessService.ConfirmRecoverySMSResult result)
 				{
 					this.CurrentView.ReturnInMainThread(delegate () { this.CurrentView.HideLoadingView();});
-					if(result == RemoteBusinessService.ConfirmRecoverySMSResult.SUCCESS) {
+					if(result == RemoteBusinessService.ConfirmRecoverySMSResult.OK) {
 						//Надо будет перезагрузить запись клиента из удаленки
 						this.CurrentView.ReturnInMainThread(delegate () 
 						{

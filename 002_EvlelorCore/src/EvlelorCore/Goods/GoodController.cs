@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization.Json;
 using System.Json;
-using Evlelor.Common;
 using Mono.Data.Sqlite;
-using Evlelor.Core.Utility;
 using System.Globalization;
 using System.Data.Common;
 
