@@ -10,7 +10,7 @@ using Evlelor.Core;
 using Evlelor.Core.Android;
 using Android.Util;
 using Android.Graphics;
-using Evlelor.Core.Synchronizer;
+using static Evlelor.Core.Synchronizer;
 using Evlelor.Core.PlatformUtilities;
 
 namespace Evlelor.App
@@ -212,14 +212,14 @@ namespace Evlelor.App
 				alert.SetPositiveButton ("Поделиться", (object sender, DialogClickEventArgs e) => {
 					if (VKOAuth2.Instance.IsLogined (Context)) {
 						VKOAuth2.Instance.PostOnWall (news.Name, string.Empty, news.PictureListURL, news.Body, appLink, Context);
-						Core.RemoteBusinessService.SocialNetworkShare (Core.RemoteBusinessService.SocialNetworkName.VKONTAKTE, Core.RemoteBusinessService.SocialNetworkShareType.NEWS, news.Id);
+						Core.RemoteBusinessService.SocialNetworkShare (Core.RemoteBusinessService.SocialNetworkName.VK, Core.RemoteBusinessService.SocialNetworkShareType.News, news.Id);
 
 						okAlert (socNet);
 					}else {
 						VKOAuth2.Instance.Login(Context, (bool a) => {
 							if (VKOAuth2.Instance.IsLogined (Context)) {
 								VKOAuth2.Instance.PostOnWall (news.Name, string.Empty, news.PictureListURL, news.Body, appLink, Context);
-								Core.RemoteBusinessService.SocialNetworkShare (Core.RemoteBusinessService.SocialNetworkName.VKONTAKTE, Core.RemoteBusinessService.SocialNetworkShareType.NEWS, news.Id);
+								Core.RemoteBusinessService.SocialNetworkShare (Core.RemoteBusinessService.SocialNetworkName.VK, Core.RemoteBusinessService.SocialNetworkShareType.News, news.Id);
 
 								okAlert (socNet);
 							}
@@ -237,14 +237,14 @@ namespace Evlelor.App
 				alert.SetPositiveButton ("Поделиться", (object sender, DialogClickEventArgs e) => {
 					if (FacebookOAuth2.Instance.IsLogined (Context)) {
 						FacebookOAuth2.Instance.PostOnWall (news.Name, string.Empty, news.PictureListURL, news.Body, appLink, Context);
-						Core.RemoteBusinessService.SocialNetworkShare (Core.RemoteBusinessService.SocialNetworkName.FACEBOOK, Core.RemoteBusinessService.SocialNetworkShareType.NEWS, news.Id);
+						Core.RemoteBusinessService.SocialNetworkShare (Core.RemoteBusinessService.SocialNetworkName.Facebook, Core.RemoteBusinessService.SocialNetworkShareType.News, news.Id);
 
 						okAlert (socNet);
 					}else {
 						FacebookOAuth2.Instance.Login(Context, (bool a) => {
 							if (FacebookOAuth2.Instance.IsLogined (Context)) {
 								FacebookOAuth2.Instance.PostOnWall (news.Name, string.Empty, news.PictureListURL, news.Body, appLink, Context);
-								Core.RemoteBusinessService.SocialNetworkShare (Core.RemoteBusinessService.SocialNetworkName.FACEBOOK, Core.RemoteBusinessService.SocialNetworkShareType.NEWS, news.Id);
+								Core.RemoteBusinessService.SocialNetworkShare (Core.RemoteBusinessService.SocialNetworkName.Facebook, Core.RemoteBusinessService.SocialNetworkShareType.News, news.Id);
 								okAlert (socNet);
 							}
 						});

@@ -6,7 +6,7 @@ using Android.Widget;
 using Evlelor.Core;
 using Android.Util;
 using Android.Graphics;
-using Evlelor.Core.Synchronizer;
+using static Evlelor.Core.Synchronizer;
 using Evlelor.Core.PlatformUtilities;
 
 namespace Evlelor.App

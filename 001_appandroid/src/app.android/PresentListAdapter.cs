@@ -6,11 +6,9 @@ using Android.App;
 using Android.Views;
 using Android.Widget;
 using Android.Content;
-using Android.Database;
 using Android.Graphics;
 using Android.Graphics.Drawables;
 using Android.Util;
-using Android.Provider;
 using Android.Text.Method;
 
 namespace Evlelor.App

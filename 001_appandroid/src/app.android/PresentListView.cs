@@ -5,7 +5,6 @@ using Android.App;
 using Android.Views;
 using Android.Widget;
 using Android.Content;
-using Android.Database;
 using Android.Graphics;
 using Android.Util;
 

@@ -7,7 +7,7 @@ using System.Collections.Generic;
 using Evlelor.Core;
 using Android.Util;
 using Android.Graphics;
-using Evlelor.Core.Synchronizer;
+using static Evlelor.Core.Synchronizer;
 using Evlelor.Core.PlatformUtilities;
 using Android.Locations;
 

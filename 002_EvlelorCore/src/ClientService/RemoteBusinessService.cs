@@ -433,7 +433,7 @@ namespace Evlelor.Core
             VK
         }
 
-        public static void SocialNetworkShare(SocialNetworkName network, SocialNetworkShareType objectType, int? objectId)
+        public static void SocialNetworkShare(SocialNetworkName network, SocialNetworkShareType objectType, int? objectId = null)
         {
             NameValueCollection nameValueCollection = new NameValueCollection();
             nameValueCollection.Add("idClient", ClientService.ClientId.ToString());

@@ -405,7 +405,7 @@ namespace Evlelor.App
 							Console.WriteLine("result is = " + result);
 							if (result) {
 						
-								Evlelor.Core.Action action = Evlelor.Core.ActionController.GetAction (Evlelor.Core.Action.SpecialType.FIRST_PRESENT);
+								Evlelor.Core.Action action = Evlelor.Core.ActionController.GetAction (Evlelor.Core.Action.SpecialType.first_present);
 								Console.WriteLine ("first present is = " + action);
 								if (action != null && ActionController.GetActionUsageCount (action.IdAction) == 0) {
 									ActionDetailsView actionDetails = new ActionDetailsView (action);
@@ -532,7 +532,7 @@ namespace Evlelor.App
 								}
 							} else if (ClientService.AllowSMS == 0) {
 								try {
-									ClientService.ClientRegStatus = ClientRegStatus.Registered;
+									ClientService.ClientRegStatus = ClientRegStatus.PRIVACY_POLICY;
 									RegistrationView registrationView = new RegistrationView (this);
 
 									// Set phone registred step

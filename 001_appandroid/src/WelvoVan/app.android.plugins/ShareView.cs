@@ -102,7 +102,7 @@ namespace Evlelor.App
 				{
 					VKOAuth2.Instance.PostOnWall(ShareTextTextView.Text + addText, string.Empty, string.Empty, string.Empty, appLink, Context);
 					Core.RemoteBusinessService.SocialNetworkShare(Core.RemoteBusinessService.SocialNetworkName.VK,
-						Core.RemoteBusinessService.SocialNetworkShareType.CASUAL);
+						Core.RemoteBusinessService.SocialNetworkShareType.Application);
 					okAlert("ВКонтакте");
 				}
 				else
@@ -113,7 +113,7 @@ namespace Evlelor.App
 							{
 								VKOAuth2.Instance.PostOnWall(ShareTextTextView.Text + addText, string.Empty, string.Empty, string.Empty, appLink, Context);
 								Core.RemoteBusinessService.SocialNetworkShare(Core.RemoteBusinessService.SocialNetworkName.VK,
-									Core.RemoteBusinessService.SocialNetworkShareType.CASUAL);
+									Core.RemoteBusinessService.SocialNetworkShareType.Application);
 								okAlert("ВКонтакте");
 							}
 						});
@@ -146,8 +146,8 @@ namespace Evlelor.App
 				if(FacebookOAuth2.Instance.IsLogined(Context))
 				{
 					FacebookOAuth2.Instance.PostOnWall(ShareTextTextView.Text + addText, string.Empty, string.Empty, string.Empty, appLink, Context);
-					Core.RemoteBusinessService.SocialNetworkShare(Core.RemoteBusinessService.SocialNetworkName.FACEBOOK, 
-					    Core.RemoteBusinessService.SocialNetworkShareType.CASUAL);
+					Core.RemoteBusinessService.SocialNetworkShare(Core.RemoteBusinessService.SocialNetworkName.Facebook, 
+					    Core.RemoteBusinessService.SocialNetworkShareType.Application);
 				}
 				else
 				{
@@ -156,8 +156,8 @@ namespace Evlelor.App
 							if(FacebookOAuth2.Instance.IsLogined(Context))
 							{
 								FacebookOAuth2.Instance.PostOnWall(ShareTextTextView.Text+addText, string.Empty, string.Empty, string.Empty, appLink, Context);
-								Core.RemoteBusinessService.SocialNetworkShare(Core.RemoteBusinessService.SocialNetworkName.FACEBOOK, 
-								    Core.RemoteBusinessService.SocialNetworkShareType.CASUAL);
+								Core.RemoteBusinessService.SocialNetworkShare(Core.RemoteBusinessService.SocialNetworkName.Facebook, 
+								    Core.RemoteBusinessService.SocialNetworkShareType.Application);
 							}
 						});
 				}

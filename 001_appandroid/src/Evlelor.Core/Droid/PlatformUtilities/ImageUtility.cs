@@ -63,7 +63,7 @@ namespace Evlelor.Core.PlatformUtilities
 			return pictureURL;
 		}
 
-		public static void AsyncLoadImage (ImageView imageView, string pictureURL,Android.App.Activity context)
+		public static void AsyncLoadImage (ImageView imageView, string pictureURL,global::Android.App.Activity context)
 		{
 			Thread thread = new Thread (delegate() {
 				Bitmap image = getImageBitmap (pictureURL);

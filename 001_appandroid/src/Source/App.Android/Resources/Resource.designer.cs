@@ -325,6 +325,18 @@ namespace Evlelor.App
 			// aapt resource value: 0x7f020054
 			public const int unchecked_check = 2130837588;
 			
+			// aapt resource value: 0x7f020055
+			public const int RegistrationForm_PPCheckBoxUnchecked_graph = 2130837589;
+			
+			// aapt resource value: 0x7f020056
+			public const int RegistrationForm_PPCheckBox_graph = 2130837590;
+			
+			// aapt resource value: 0x7f020057
+			public const int beeFoundBackground = 2130837591;
+			
+			// aapt resource value: 0x7f020058
+			public const int logo = 2130837592;
+			
 			static Drawable()
 			{
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
@@ -731,6 +743,294 @@ namespace Evlelor.App
 			// aapt resource value: 0x7f08001e
 			public const int webView = 2131230750;
 			
+			// aapt resource value: 0x7f080083
+			public const int ItemListView = 2131230851;
+			
+			// aapt resource value: 0x7f080084
+			public const int MainSubtext = 2131230852;
+			
+			// aapt resource value: 0x7f080085
+			public const int MainText = 2131230853;
+			
+			// aapt resource value: 0x7f080086
+			public const int MenuTextViewRow11 = 2131230854;
+			
+			// aapt resource value: 0x7f080087
+			public const int MenuTextViewRow21 = 2131230855;
+			
+			// aapt resource value: 0x7f080088
+			public const int NewsListDetailsDateLabel = 2131230856;
+			
+			// aapt resource value: 0x7f080089
+			public const int NewsListDetailsDateWrapper = 2131230857;
+			
+			// aapt resource value: 0x7f08008a
+			public const int NewsListDetailsDayLabel = 2131230858;
+			
+			// aapt resource value: 0x7f08008b
+			public const int NewsListDetailsDescriptionLabel = 2131230859;
+			
+			// aapt resource value: 0x7f08008c
+			public const int NewsListDetailsLabel = 2131230860;
+			
+			// aapt resource value: 0x7f08008d
+			public const int NewsListImageView = 2131230861;
+			
+			// aapt resource value: 0x7f08008e
+			public const int RightPannelTextView1 = 2131230862;
+			
+			// aapt resource value: 0x7f08008f
+			public const int VKShareButton = 2131230863;
+			
+			// aapt resource value: 0x7f080090
+			public const int actionReadyMessage = 2131230864;
+			
+			// aapt resource value: 0x7f080091
+			public const int actionsDescriptionLabel = 2131230865;
+			
+			// aapt resource value: 0x7f080092
+			public const int actionsDetails = 2131230866;
+			
+			// aapt resource value: 0x7f080093
+			public const int actionsImageView = 2131230867;
+			
+			// aapt resource value: 0x7f080094
+			public const int actionsNameLabel = 2131230868;
+			
+			// aapt resource value: 0x7f080095
+			public const int activateActionButton = 2131230869;
+			
+			// aapt resource value: 0x7f080096
+			public const int backBtn = 2131230870;
+			
+			// aapt resource value: 0x7f080097
+			public const int backFromActionDetailButton = 2131230871;
+			
+			// aapt resource value: 0x7f080098
+			public const int btn_showhide_menu = 2131230872;
+			
+			// aapt resource value: 0x7f080099
+			public const int exitBtn = 2131230873;
+			
+			// aapt resource value: 0x7f08009a
+			public const int facebookShareButton = 2131230874;
+			
+			// aapt resource value: 0x7f08009b
+			public const int header = 2131230875;
+			
+			// aapt resource value: 0x7f08009c
+			public const int infoWebView = 2131230876;
+			
+			// aapt resource value: 0x7f08009d
+			public const int introTextLabel = 2131230877;
+			
+			// aapt resource value: 0x7f08009e
+			public const int menu = 2131230878;
+			
+			// aapt resource value: 0x7f08009f
+			public const int menu_button_actions = 2131230879;
+			
+			// aapt resource value: 0x7f0800a0
+			public const int menu_button_client_discount = 2131230880;
+			
+			// aapt resource value: 0x7f0800a1
+			public const int menu_button_client_discount_event = 2131230881;
+			
+			// aapt resource value: 0x7f0800a2
+			public const int menu_button_hide = 2131230882;
+			
+			// aapt resource value: 0x7f0800a3
+			public const int menu_button_info = 2131230883;
+			
+			// aapt resource value: 0x7f0800a4
+			public const int menu_button_news = 2131230884;
+			
+			// aapt resource value: 0x7f0800a5
+			public const int menu_button_presents = 2131230885;
+			
+			// aapt resource value: 0x7f0800a6
+			public const int menu_button_row1 = 2131230886;
+			
+			// aapt resource value: 0x7f0800a7
+			public const int menu_button_row2 = 2131230887;
+			
+			// aapt resource value: 0x7f0800a8
+			public const int menu_button_row3 = 2131230888;
+			
+			// aapt resource value: 0x7f0800a9
+			public const int menu_button_share = 2131230889;
+			
+			// aapt resource value: 0x7f0800aa
+			public const int menu_main_layout = 2131230890;
+			
+			// aapt resource value: 0x7f0800ab
+			public const int menu_top_layout = 2131230891;
+			
+			// aapt resource value: 0x7f0800ac
+			public const int newsDay = 2131230892;
+			
+			// aapt resource value: 0x7f0800ad
+			public const int newsImageWrapper = 2131230893;
+			
+			// aapt resource value: 0x7f0800ae
+			public const int newsText = 2131230894;
+			
+			// aapt resource value: 0x7f0800af
+			public const int news_image = 2131230895;
+			
+			// aapt resource value: 0x7f0800b0
+			public const int pdfWebView = 2131230896;
+			
+			// aapt resource value: 0x7f0800b1
+			public const int phoneBtn = 2131230897;
+			
+			// aapt resource value: 0x7f0800b2
+			public const int presentListItemBackgroundView = 2131230898;
+			
+			// aapt resource value: 0x7f0800b3
+			public const int presentListItemDescription = 2131230899;
+			
+			// aapt resource value: 0x7f0800b4
+			public const int presentListItemDescriptionArrow = 2131230900;
+			
+			// aapt resource value: 0x7f0800b5
+			public const int presentListItemPricePanel = 2131230901;
+			
+			// aapt resource value: 0x7f0800b6
+			public const int presentListItemPriceTextView = 2131230902;
+			
+			// aapt resource value: 0x7f0800b7
+			public const int presentListItemTitleView = 2131230903;
+			
+			// aapt resource value: 0x7f0800b8
+			public const int presentListView1 = 2131230904;
+			
+			// aapt resource value: 0x7f0800b9
+			public const int registration_birthday_field = 2131230905;
+			
+			// aapt resource value: 0x7f0800ba
+			public const int registration_form_birth_cover = 2131230906;
+			
+			// aapt resource value: 0x7f0800bb
+			public const int registration_form_birthday_next_button = 2131230907;
+			
+			// aapt resource value: 0x7f0800bc
+			public const int registration_form_body = 2131230908;
+			
+			// aapt resource value: 0x7f0800bd
+			public const int registration_form_coupon_field = 2131230909;
+			
+			// aapt resource value: 0x7f0800be
+			public const int registration_form_coupon_label = 2131230910;
+			
+			// aapt resource value: 0x7f0800bf
+			public const int registration_form_coupon_next_button = 2131230911;
+			
+			// aapt resource value: 0x7f0800c0
+			public const int registration_form_date_first_label = 2131230912;
+			
+			// aapt resource value: 0x7f0800c1
+			public const int registration_form_email_field = 2131230913;
+			
+			// aapt resource value: 0x7f0800c2
+			public const int registration_form_email_first_label = 2131230914;
+			
+			// aapt resource value: 0x7f0800c3
+			public const int registration_form_email_next_button = 2131230915;
+			
+			// aapt resource value: 0x7f0800c4
+			public const int registration_form_firstname_field = 2131230916;
+			
+			// aapt resource value: 0x7f0800c5
+			public const int registration_form_name_first_label = 2131230917;
+			
+			// aapt resource value: 0x7f0800c6
+			public const int registration_form_name_next_button = 2131230918;
+			
+			// aapt resource value: 0x7f0800c7
+			public const int registration_form_phone_field = 2131230919;
+			
+			// aapt resource value: 0x7f0800c8
+			public const int registration_form_phone_first_label = 2131230920;
+			
+			// aapt resource value: 0x7f0800c9
+			public const int registration_form_phone_next_button = 2131230921;
+			
+			// aapt resource value: 0x7f0800ca
+			public const int registration_form_pp_accept_checkbox = 2131230922;
+			
+			// aapt resource value: 0x7f0800cb
+			public const int registration_form_pp_accept_checkbox_label = 2131230923;
+			
+			// aapt resource value: 0x7f0800cc
+			public const int registration_form_pp_btn = 2131230924;
+			
+			// aapt resource value: 0x7f0800cd
+			public const int registration_form_pp_label = 2131230925;
+			
+			// aapt resource value: 0x7f0800ce
+			public const int registration_form_pp_next_button = 2131230926;
+			
+			// aapt resource value: 0x7f0800cf
+			public const int registration_form_restore_card_button = 2131230927;
+			
+			// aapt resource value: 0x7f0800d0
+			public const int registration_form_restore_name = 2131230928;
+			
+			// aapt resource value: 0x7f0800d1
+			public const int registration_form_restore_phone = 2131230929;
+			
+			// aapt resource value: 0x7f0800d2
+			public const int registration_form_restore_sms = 2131230930;
+			
+			// aapt resource value: 0x7f0800d3
+			public const int registration_form_sms_back_button = 2131230931;
+			
+			// aapt resource value: 0x7f0800d4
+			public const int registration_form_sms_field = 2131230932;
+			
+			// aapt resource value: 0x7f0800d5
+			public const int registration_form_sms_first_label = 2131230933;
+			
+			// aapt resource value: 0x7f0800d6
+			public const int registration_form_sms_next_button = 2131230934;
+			
+			// aapt resource value: 0x7f0800d7
+			public const int registration_form_start_button = 2131230935;
+			
+			// aapt resource value: 0x7f0800d8
+			public const int registration_form_start_disclaimer = 2131230936;
+			
+			// aapt resource value: 0x7f0800d9
+			public const int registration_form_start_label = 2131230937;
+			
+			// aapt resource value: 0x7f0800da
+			public const int shareFbBtn = 2131230938;
+			
+			// aapt resource value: 0x7f0800db
+			public const int shareTextTextView = 2131230939;
+			
+			// aapt resource value: 0x7f0800dc
+			public const int shareViewHeaderLabel = 2131230940;
+			
+			// aapt resource value: 0x7f0800dd
+			public const int shareViewHeaderWrapper = 2131230941;
+			
+			// aapt resource value: 0x7f0800de
+			public const int shareVkBtn = 2131230942;
+			
+			// aapt resource value: 0x7f0800df
+			public const int share_body = 2131230943;
+			
+			// aapt resource value: 0x7f0800e0
+			public const int share_title = 2131230944;
+			
+			// aapt resource value: 0x7f0800e1
+			public const int shopImageBg = 2131230945;
+			
+			// aapt resource value: 0x7f0800e2
+			public const int shopSite = 2131230946;
+			
 			static Id()
 			{
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
@@ -833,6 +1133,36 @@ namespace Evlelor.App
 			
 			// aapt resource value: 0x7f03001d
 			public const int SpinnerDropdownItemSort = 2130903069;
+			
+			// aapt resource value: 0x7f03001e
+			public const int NewsDetails = 2130903070;
+			
+			// aapt resource value: 0x7f03001f
+			public const int PresentListItem = 2130903071;
+			
+			// aapt resource value: 0x7f030020
+			public const int RankDialog = 2130903072;
+			
+			// aapt resource value: 0x7f030021
+			public const int ShopDetails = 2130903073;
+			
+			// aapt resource value: 0x7f030022
+			public const int ShopList = 2130903074;
+			
+			// aapt resource value: 0x7f030023
+			public const int actions_details_layout = 2130903075;
+			
+			// aapt resource value: 0x7f030024
+			public const int info_layout = 2130903076;
+			
+			// aapt resource value: 0x7f030025
+			public const int news_list_item_layout = 2130903077;
+			
+			// aapt resource value: 0x7f030026
+			public const int pdf_layout = 2130903078;
+			
+			// aapt resource value: 0x7f030027
+			public const int share_layout = 2130903079;
 			
 			static Layout()
 			{

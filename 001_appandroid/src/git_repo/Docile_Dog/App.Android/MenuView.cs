@@ -8,7 +8,6 @@ using Android.Runtime;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
-using Android.Media;
 using Android.Net;
 using Android.Locations;
 using Android.Views.Animations;
@@ -74,7 +73,7 @@ namespace Evlelor.App
 				} else {
 					if(Core.ClientService.AllowSMS == 0) {
 						try {
-							Core.ClientService.ClientRegStatus = Core.ClientRegStatus.RegistrationNotFinished;
+							Core.ClientService.ClientRegStatus = Core.ClientRegStatus.PRIVACY_POLICY;
 
 							RegistrationView registrationController = new RegistrationView(Core.PlatformUtilities.PlatformUtility.context);
 							Core.ClientService.CleintRegistrationStep = 6;
@@ -192,12 +191,12 @@ namespace Evlelor.App
 		}
 
 		public void SetClientFeild(Core.ClientFields field, String value) {
-			if(field == Core.ClientFields.Name) {
+			if(field == Core.ClientFields.NAME) {
 				((Activity)(Core.PlatformUtilities.PlatformUtility.context)).RunOnUiThread(() => {
 					SetClientName(value);
 				} );
 			}
-			else if(field == Core.ClientFields.Balance) {
+			else if(field == Core.ClientFields.BALANCE) {
 				((Activity)(Core.PlatformUtilities.PlatformUtility.context)).RunOnUiThread(() => {
 					SetClientBalance(value);
 				} );

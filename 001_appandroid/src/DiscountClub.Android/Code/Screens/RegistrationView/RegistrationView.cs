@@ -14,13 +14,8 @@ using Evlelor.Core.PlatformUtilities;
 
 using Android.Content.PM;
 using Xamarin.Auth;
-using Android.Provider;
-using Android.Media;
 using ZXing.Mobile;
-using System.Diagnostics;
 using Android.Animation;
-using Android.Text.Format;
-using Java.Util;
 using System;
 
 namespace Evlelor.App
@@ -360,7 +355,7 @@ namespace Evlelor.App
 			couponButton.Click += HandleClick;
 		}
 
-		public void ReturnInMainThread (Action action)
+		public void ReturnInMainThread (System.Action action)
 		{
 			(PlatformUtility.context as Activity).RunOnUiThread (() => {
 				if (action != null) {
@@ -406,10 +401,10 @@ namespace Evlelor.App
 		public void ShowPhoneBlock (bool animation = true)
 		{
 			var text = string.Empty;
-			if (ClientService.ClientRegStatus == ClientRegStatus.CLIENT_REG_TYPE_REGISTRATION) {
+			if (ClientService.ClientRegStatus == ClientRegStatus.IN_PROGRESS) {
 				text = DatabaseLabelMapping.GetLabelForRegistrationForm ("label_regview_phone");
 				recoveryCardButtonPhone.Text = DatabaseLabelMapping.GetLabelForRegistrationForm ("label_regview_recoverycard");
-			} else if (ClientService.ClientRegStatus == ClientRegStatus.CLIENT_REG_TYPE_RECOVERY) {
+			} else if (ClientService.ClientRegStatus == ClientRegStatus.CARD_CONFIRMATION) {
 				text = DatabaseLabelMapping.GetLabelForRegistrationForm ("label_regview_phone_recovery");
 				recoveryCardButtonPhone.Text = DatabaseLabelMapping.GetLabelForRegistrationForm ("label_regview_recoverycard_new");
 			}
@@ -423,10 +418,10 @@ namespace Evlelor.App
 
 		public void ShowSMSConfirmBlock (bool animation = true)
 		{
-			if (ClientService.ClientRegStatus == ClientRegStatus.CLIENT_REG_TYPE_REGISTRATION) {
+			if (ClientService.ClientRegStatus == ClientRegStatus.IN_PROGRESS) {
 				smsFirstLabel.Text = DatabaseLabelMapping.GetLabelForRegistrationForm ("label_regview_phoneconfirm");
 				recoveryCardButtonSMS.Text = DatabaseLabelMapping.GetLabelForRegistrationForm ("label_regview_recoverycard");
-			} else if (ClientService.ClientRegStatus == ClientRegStatus.CLIENT_REG_TYPE_RECOVERY) {
+			} else if (ClientService.ClientRegStatus == ClientRegStatus.CARD_CONFIRMATION) {
 				smsFirstLabel.Text = DatabaseLabelMapping.GetLabelForRegistrationForm ("label_regview_phoneconfirm_recovery");
 				recoveryCardButtonSMS.Text = DatabaseLabelMapping.GetLabelForRegistrationForm ("label_regview_recoverycard_new");
 			}
@@ -438,7 +433,7 @@ namespace Evlelor.App
 			}
 		}
 
-		public void GoFromSMSBlock (Action action)
+		public void GoFromSMSBlock (System.Action action)
 		{
 			if (action != null) {
 				action ();
@@ -467,7 +462,7 @@ namespace Evlelor.App
 
 		public void ShowPrivacyPolicyBlock (bool animation = true)
 		{
-			if (ClientService.ClientRegStatus == ClientRegStatus.CLIENT_REG_TYPE_PP_ONLY) {
+			if (ClientService.ClientRegStatus == ClientRegStatus.PRIVACY_POLICY) {
 				ppRegLabel.Text = DatabaseLabelMapping.GetLabelForRegistrationForm ("label_regview_pp_pp");
 			} else {
 				ppRegLabel.Text = DatabaseLabelMapping.GetLabelForRegistrationForm ("label_regview_pp");
@@ -501,7 +496,7 @@ namespace Evlelor.App
 			CustomDialog.ShowAlrert (Context, string.Empty, alertText, null);
 		}
 
-		public void ShowAlertWithCallback (string title, string alertText, Action action)
+		public void ShowAlertWithCallback (string title, string alertText, System.Action action)
 		{
 			CustomDialog.ShowAlrert (Context, title, alertText, () => {
 				if (action != null) {
@@ -550,11 +545,11 @@ namespace Evlelor.App
 					(senderButton as Button).Enabled = true;
 					senderButton = null;
 				}
-				if (registrationSequence.CurrentBlock == Evlelor.Core.Block.NAME
-				    || registrationSequence.CurrentBlock == Evlelor.Core.Block.PHONE
-				    || registrationSequence.CurrentBlock == Evlelor.Core.Block.SMS
-				    || registrationSequence.CurrentBlock == Evlelor.Core.Block.EMAIL
-				    || registrationSequence.CurrentBlock == Evlelor.Core.Block.COUPON)
+				if (registrationSequence.CurrentBlock == Evlelor.Core.Block.Name
+				    || registrationSequence.CurrentBlock == Evlelor.Core.Block.Phone
+				    || registrationSequence.CurrentBlock == Evlelor.Core.Block.ConfirmSMS
+				    || registrationSequence.CurrentBlock == Evlelor.Core.Block.Email
+				    || registrationSequence.CurrentBlock == Evlelor.Core.Block.Coupon)
 				   {
 					ShowKeyboard ();
 				} else {
@@ -578,29 +573,29 @@ namespace Evlelor.App
 		{
 			RemoveKeyboard ();
 			switch (registrationSequence.CurrentBlock) {
-			case Evlelor.Core.Block.NAME:
+			case Evlelor.Core.Block.Name:
 				nameText.RequestFocus ();
 				InputMethodManager imantm = (InputMethodManager)PlatformUtility.context.GetSystemService (Context.InputMethodService);
 				imantm.ShowSoftInput (nameText, Android.Views.InputMethods.ShowFlags.Implicit);
 				break;
-			case Evlelor.Core.Block.PHONE:
+			case Evlelor.Core.Block.Phone:
 				telText.InputType = Android.Text.InputTypes.ClassPhone;
 				telText.RequestFocus ();
 				InputMethodManager imantt = (InputMethodManager)PlatformUtility.context.GetSystemService (Context.InputMethodService);
 				imantt.ShowSoftInput (telText, Android.Views.InputMethods.ShowFlags.Implicit);
 				break;
-			case Evlelor.Core.Block.SMS:
+			case Evlelor.Core.Block.ConfirmSMS:
 				smsText.InputType = Android.Text.InputTypes.ClassPhone;
 				smsText.RequestFocus ();
 				InputMethodManager imants = (InputMethodManager)PlatformUtility.context.GetSystemService (Context.InputMethodService);
 				imants.ShowSoftInput (smsText, Android.Views.InputMethods.ShowFlags.Implicit);
 				break;
-			case Evlelor.Core.Block.EMAIL:
+			case Evlelor.Core.Block.Email:
 				emailText.RequestFocus ();
 				InputMethodManager imante = (InputMethodManager)PlatformUtility.context.GetSystemService (Context.InputMethodService);
 				imante.ShowSoftInput (emailText, Android.Views.InputMethods.ShowFlags.Implicit);
 				break;
-			case Evlelor.Core.Block.COUPON:
+			case Evlelor.Core.Block.Coupon:
 				couponText.RequestFocus ();
 				InputMethodManager imanti = (InputMethodManager)PlatformUtility.context.GetSystemService (Context.InputMethodService);
 				imanti.ShowSoftInput (couponText, Android.Views.InputMethods.ShowFlags.Implicit);

@@ -160,7 +160,7 @@ namespace Evlelor.App
 				{
 				 try
                  {   
-                    ClientService.ClientRegStatus = ClientRegStatus.AUTHENTICATED;
+                    ClientService.ClientRegStatus = ClientRegStatus.PRIVACY_POLICY;
                  
 		  			RegistrationView registrationView = new RegistrationView(PlatformUtility.context);
 		  			ClientService.CleintRegistrationStep = 6;

@@ -6,7 +6,6 @@ using Android.Content;
 using Android.Graphics;
 using Android.Views;
 using Android.Runtime;
-using Android.Telephony;
 using System.Collections.Generic;
 
 using Evlelor;
