@@ -34,8 +34,8 @@ namespace Android.Runtime
 
 	public static class AndroidHost
 	{
-		public const int ScreenWidth = 720;
-		public const int ScreenHeight = 1280;
+		public const int ScreenWidth = 640;
+		public const int ScreenHeight = 1136;
 		public const float Density = 2f;
 
 		public static Assembly AppAssembly { get; private set; }
@@ -160,11 +160,14 @@ namespace Android.Runtime
 		}
 
 		/// <summary>Runs an action on the UI thread and waits for it.</summary>
-		public static void Invoke (Action action)
+		public static void Invoke (Action action) { TryInvoke (action, Timeout.Infinite); }
+
+		/// <summary>Runs an action on the UI thread and waits for it; false when the UI thread does not answer in time.</summary>
+		public static bool TryInvoke (Action action, int timeoutMs)
 		{
 			if (IsUiThread) {
 				action ();
-				return;
+				return true;
 			}
 			var done = new ManualResetEventSlim ();
 			System.Exception error = null;
@@ -177,9 +180,11 @@ namespace Android.Runtime
 					done.Set ();
 				}
 			});
-			done.Wait ();
+			if (!done.Wait (timeoutMs))
+				return false;
 			if (error != null)
-				Crash (error);
+				System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture (error).Throw ();
+			return true;
 		}
 
 		/// <summary>Runs work on a worker thread that the device waits for.</summary>

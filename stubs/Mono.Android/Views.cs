@@ -93,7 +93,7 @@ namespace Android.Views
 
 		public bool HasOnClickListeners { get { return Click != null; } }
 
-		internal bool HasOnTouchListeners { get { return Touch != null; } }
+		public bool HasOnTouchListeners { get { return Touch != null; } }
 
 		/// <summary>Runs the click handlers (none on a disabled view); false when there are none.</summary>
 		public bool PerformClick ()
