@@ -30,6 +30,9 @@ namespace LoyaltyServer
 		readonly Random random = new Random ();
 		int nextClientId = 1;
 
+		/// <summary>How long a recovery code may be used.</summary>
+		public TimeSpan RecoveryCodeLifetime = TimeSpan.FromMinutes (5);
+
 		/// <summary>What the server recorded (shares, grades, poll answers and ends, uploads), a line each.</summary>
 		public readonly List<string> Records = new List<string> ();
 
@@ -230,7 +233,7 @@ namespace LoyaltyServer
 						return Error ("The client with confirmed phone not found");
 					client.RecoveryOf = card;
 					client.RecoveryCode = NewCode ();
-					client.RecoveryExpires = DateTime.UtcNow.AddMinutes (5);
+					client.RecoveryExpires = DateTime.UtcNow + RecoveryCodeLifetime;
 					client.RecoveryAttempts = 0;
 					SendSms (card.Phone, client.RecoveryCode);
 					return Ok ();

@@ -15,7 +15,7 @@ namespace Evlelor.Core
 
         public static bool IsTableExists(string table)
         {
-            string result = DBManager.GetScalar("SELECT count(*) FROM sqlite_master WHERE type='table' AND name='" + (table ?? string.Empty).Replace("'", "''") + "'");
+            string result = DBManager.GetScalar("SELECT count(*) FROM sqlite_master WHERE type='table' AND name='" + (table ?? string.Empty).Replace("'", "''") + "' COLLATE NOCASE");
             if (result == "0")
             {
                 return false;
