@@ -58,7 +58,7 @@ namespace AndroidDevice
 				if (line == "quit")
 					break;
 				try {
-					string message = Run (Tokens (line));
+					string message = Run (Tokens (line), line);
 					if (message != null)
 						screen.WriteLine (message);
 				} catch (Exception e) {
@@ -66,6 +66,7 @@ namespace AndroidDevice
 				}
 				AndroidHost.WaitIdle ();
 				screen.Write (Screen.Render (true));
+				screen.WriteLine ();
 				screen.Flush ();
 			}
 			Environment.Exit (0);
@@ -89,7 +90,7 @@ namespace AndroidDevice
 			throw new InvalidOperationException ("No app beside the device");
 		}
 
-		static string Run (List<string> t)
+		static string Run (List<string> t, string line)
 		{
 			string rest = string.Join (" ", t.Skip (1));
 			switch (t [0]) {
@@ -179,10 +180,11 @@ namespace AndroidDevice
 			case "signin":
 				return AndroidHost.SignIn (t [1] == "cancel" ? null : rest) ? null : "error: no sign-in page";
 			case "waitfor": {
+					// The text as written, quotes kept, but for the seconds at its end.
 					double seconds;
-					string text = rest;
+					string text = line.Substring (t [0].Length).Trim ();
 					if (t.Count > 2 && double.TryParse (t [t.Count - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
-						text = string.Join (" ", t.Skip (1).Take (t.Count - 2));
+						text = text.Substring (0, text.LastIndexOf (' '));
 					else
 						seconds = 10;
 					DateTime until = DateTime.UtcNow.AddSeconds (seconds);

@@ -25,18 +25,19 @@ namespace AndroidDevice
 			return text.ToString ();
 		}
 
-		/// <summary>The n-th (from 1) view on the screen with that id; dialogs first, the topmost first.</summary>
+		/// <summary>The n-th (from 1) view on the screen with that id: in the dialogs, the topmost first, while one shows.</summary>
 		public static View Find (string idName, int n)
 		{
 			int id = AndroidHost.ResourceValue ("Id", idName);
 			View found = null;
 			AndroidHost.TryInvoke (() => {
 				var views = new List<View> ();
-				foreach (Dialog dialog in Dialogs ().AsEnumerable ().Reverse ())
+				List<Dialog> dialogs = Dialogs ();
+				foreach (Dialog dialog in dialogs.AsEnumerable ().Reverse ())
 					if (dialog.ContentView != null)
 						views.AddRange (Visible (dialog.ContentView).Select (v => v.Key));
 				var activity = AndroidHost.CurrentActivity;
-				if (activity != null)
+				if (activity != null && dialogs.Count == 0)
 					views.AddRange (Visible (activity.Window.DecorView).Select (v => v.Key));
 				found = views.Where (v => v.Id == id).Skip (n - 1).FirstOrDefault ();
 			}, 5000);
@@ -55,7 +56,7 @@ namespace AndroidDevice
 		{
 			if (withEvents)
 				foreach (string e in AndroidHost.TakeEvents ())
-					text.AppendLine ("* " + e);
+					text.AppendLine ("* " + e.Replace ("\n", "\\n"));
 			Activity activity = AndroidHost.CurrentActivity;
 			if (activity == null) {
 				text.AppendLine ("(no activity)");

@@ -175,6 +175,7 @@ namespace LoyaltyServer
 					return Error ("Client not found");
 				foreach (string key in form.AllKeys.Where (k => k != "idClient")) {
 					string value = form [key];
+					Record ("update client=" + client.Id + " " + key + "=" + value);
 					switch (key) {
 					case "name": client.Name = value; break;
 					case "phone":
