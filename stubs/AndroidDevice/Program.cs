@@ -39,6 +39,8 @@ namespace AndroidDevice
 			}
 
 			Directory.CreateDirectory (data);
+			// The device is set up for Russian, as its users' phones are.
+			CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = new CultureInfo ("ru-RU");
 			TextWriter screen = Console.Out;
 			var logcat = new StreamWriter (Path.Combine (data, "logcat.txt"), true) { AutoFlush = true };
 			Console.SetOut (TextWriter.Synchronized (logcat));
@@ -145,7 +147,10 @@ namespace AndroidDevice
 			case "key":
 				if (t [1] != "menu")
 					return "error: no key " + t [1];
-				AndroidHost.Post (() => AndroidHost.CurrentActivity.OnKeyDown (Keycode.Menu, new KeyEvent (KeyEventActions.Down, Keycode.Menu)));
+				AndroidHost.Post (() => {
+					if (Dialogs ().Count == 0)
+						AndroidHost.CurrentActivity.OnKeyDown (Keycode.Menu, new KeyEvent (KeyEventActions.Down, Keycode.Menu));
+				});
 				return null;
 			case "push": {
 					var intent = new Intent ("com.google.android.c2dm.intent.RECEIVE");

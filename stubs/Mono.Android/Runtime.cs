@@ -344,6 +344,7 @@ namespace Android.Runtime
 					services [type] = service;
 				}
 			}
+			Event ("service " + type.Name + ": " + intent.Action);
 			var intentService = service as IntentService;
 			if (intentService != null)
 				RunWorker ("IntentService[" + type.Name + "]", () => {
@@ -358,6 +359,7 @@ namespace Android.Runtime
 			foreach (Type type in AppAssembly.GetTypes ().Where (t => t.IsSubclassOf (typeof (BroadcastReceiver)))) {
 				if (!type.GetCustomAttributes<IntentFilterAttribute> ().Any (f => f.Actions.Contains (intent.Action)))
 					continue;
+				Event ("broadcast " + intent.Action + " to " + type.Name);
 				Post (() => {
 					var receiver = (BroadcastReceiver)Activator.CreateInstance (type);
 					receiver.OnReceive (Application.Context, intent);

@@ -12,19 +12,10 @@ namespace Evlelor.Tests
 			this.server = server;
 		}
 
-		/// <summary>The registered client's app, started again, the interview put aside.</summary>
-		Device Started ()
-		{
-			Device device = server.Relaunch ();
-			device.Do ("waitfor [dialog] Как часто вы у нас бываете?");
-			device.Do ("back");
-			return device;
-		}
-
 		[Fact]
 		public void MenuShowsAndHidesAndItsItemsOpenTheirScreens ()
 		{
-			using (Device device = Started ()) {
+			using (Device device = server.Started ()) {
 				Assert.DoesNotContain ("#menu_button_actions", device.Do ("screen"));
 				string menu = device.Do ("key menu");
 				Assert.Contains ("#MenuTextViewRow11 \"" + Registration.Name + "\"", menu);
@@ -54,7 +45,7 @@ namespace Evlelor.Tests
 		[Fact]
 		public void CardAndMenuFollowTheBalanceTheServerSends ()
 		{
-			using (Device device = Started ()) {
+			using (Device device = server.Started ()) {
 				device.Do ("push mact=client_update balance=250");
 				Assert.Contains ("#clientBalance \"250 баллов\"", device.Do ("waitfor 250 баллов"));
 				Assert.Contains ("#MenuTextViewRow21 \"Баланс: 250 баллов\"", device.Do ("key menu"));
@@ -64,7 +55,7 @@ namespace Evlelor.Tests
 		[Fact]
 		public void BarcodesCarryTheCardTheOperationAndTheObject ()
 		{
-			using (Device device = Started ()) {
+			using (Device device = server.Started ()) {
 				device.Do ("key menu");
 				string discount = device.Do ("tap menu_button_client_discount");
 				Assert.Contains ("#info \"Предъявите кассиру для получения скидки\"", discount);

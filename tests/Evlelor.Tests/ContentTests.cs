@@ -41,20 +41,21 @@ namespace Evlelor.Tests
 		[Fact]
 		public void ActionsAreOrderedByEndAndUsedUpOnesLeftOut ()
 		{
-			Assert.Equal (new[] { 2, 3, 1 }, ActionController.GetList ().Select (a => a.IdAction));
+			Assert.Equal (new[] { 2, 3, 4, 1 }, ActionController.GetList ().Select (a => a.IdAction));
 			Action firstPresent = ActionController.GetAction (Action.SpecialType.first_present);
 			Assert.Equal (1, firstPresent.IdAction);
 			Assert.True (firstPresent.need_approve);
 			Assert.Null (firstPresent.datetime_stop);
-			Assert.True (ActionController.GetAction (3).ignore_action_button);
+			Assert.True (ActionController.GetAction (4).ignore_action_button);
+			Assert.False (ActionController.GetAction (3).need_approve);
 			Assert.Equal (new System.DateTime (2030, 12, 31), ActionController.GetAction (2).datetime_stop);
 			Assert.Null (ActionController.GetAction (Action.SpecialType.bd_reminder));
 
-			Assert.Equal (3, ActionController.GetAllowedList ().Count);
+			Assert.Equal (4, ActionController.GetAllowedList ().Count);
 			ActionController.SetActionUsageCount (1, 1);
 			ActionController.SetActionUsageCount (2, 5);
 			Assert.Equal (1, ActionController.GetActionUsageCount (1));
-			Assert.Equal (new[] { 2, 3 }, ActionController.GetAllowedList ().Select (a => a.IdAction));
+			Assert.Equal (new[] { 2, 3, 4 }, ActionController.GetAllowedList ().Select (a => a.IdAction));
 		}
 
 		[Fact]
@@ -72,7 +73,7 @@ namespace Evlelor.Tests
 			Assert.Equal (1, ActionController.GetActionUsageCount (1));
 			Assert.Equal (2, ActionController.GetActionUsageCount (2));
 			Assert.Equal (0, ActionController.GetActionUsageCount (3));
-			Assert.Equal (new[] { 2, 3 }, ActionController.GetAllowedList ().Select (a => a.IdAction));
+			Assert.Equal (new[] { 2, 3, 4 }, ActionController.GetAllowedList ().Select (a => a.IdAction));
 		}
 
 		[Fact]

@@ -74,5 +74,14 @@ namespace Evlelor.Tests
 			}
 			return new Device (Url, copy, options);
 		}
+
+		/// <summary>The registered client's app started again, the interview after its sync put aside.</summary>
+		public Device Started ()
+		{
+			Device device = Relaunch ();
+			device.Do ("waitfor [dialog] Как часто вы у нас бываете?");
+			device.Do ("back");
+			return device;
+		}
 	}
 }

@@ -99,10 +99,15 @@ namespace Evlelor.Tests
 		}
 
 		[Fact]
-		public void DiscountFromTheMenuAsksAClientWithoutConsentForThePolicyFirst ()
+		public void AnActionOrTheDiscountAsksAClientWithoutConsentForThePolicyFirst ()
 		{
 			using (Device device = RecoveredWithoutConsent ("9165550404")) {
 				device.Do ("waitfor CardView");
+				device.Do ("key menu");
+				device.Do ("tap menu_button_actions");
+				device.Do ("tap actionName 1");
+				Assert.Contains ("#registration_form_pp_label \"Политика конфиденциальности\"", device.Do ("tap activateActionButton"));
+				Assert.Contains ("ActionDetailsView", device.Do ("back"));
 				device.Do ("key menu");
 				string screen = device.Do ("tap menu_button_client_discount");
 				Assert.Contains ("#registration_form_pp_label \"Политика конфиденциальности\"", screen);

@@ -38,7 +38,7 @@ namespace Evlelor.Tests
 				DataUpdateUtil.UpdateData ();
 				Assert.Equal ("3", Constants.GetStringConstant ("db_version"));
 				Assert.Equal ("Я пользуюсь картой гостя Evlelor!", Constants.GetStringConstant ("share_text_default"));
-				Assert.Equal ("3", DBManager.GetScalar ("SELECT count(*) FROM action"));
+				Assert.Equal ("4", DBManager.GetScalar ("SELECT count(*) FROM action"));
 				Assert.Equal (1, started);
 				Assert.Equal (1, finished);
 

@@ -113,6 +113,11 @@ namespace Evlelor.App
 				GoTo(NewsListView.Instance);
 			};
 			
+			Button btPresentList = view.FindViewById<Button>(Resource.Id.menu_button_presents);
+			btPresentList.Click += delegate(object sender, EventArgs e) {
+				GoTo(PresentListView.Instance);
+			};
+			
 			Button btShareList = view.FindViewById<Button>(Resource.Id.menu_button_share);
 			btShareList.Click += delegate(object sender, EventArgs e) {
 				GoTo(ShareView.Instance);
