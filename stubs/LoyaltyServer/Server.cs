@@ -40,7 +40,7 @@ namespace LoyaltyServer
 		{
 			public int Id, Status = 1, Balance, AllowSMS;
 			public string Number, Name = string.Empty, Phone = string.Empty, Email, Birthdate, Coupon, Signature, DeviceId;
-			public bool PhoneConfirmed, SkipRegistrationForm;
+			public bool PhoneConfirmed;
 			public readonly Dictionary<string, string> Fields = new Dictionary<string, string> ();
 			public string SmsPhone, SmsCode;
 			public DateTime SmsSent;
@@ -89,6 +89,8 @@ namespace LoyaltyServer
 			try {
 				if (path.StartsWith ("/images/")) {
 					string name = path.Substring (8);
+					lock (state)
+						Record ("image " + name);
 					Respond (context, 200, name.EndsWith (".pdf") ? "application/pdf" : "image/png", name.EndsWith (".pdf") ? BlankPdf () : BlankPng);
 					return;
 				}
@@ -200,7 +202,7 @@ namespace LoyaltyServer
 					["clientStatus"] = client.Status,
 					["clientBalance"] = client.Balance,
 					["allowSMSInfo"] = client.AllowSMS,
-					["skipRegistrationForm"] = client.SkipRegistrationForm ? "1" : "0",
+					["skipRegistrationForm"] = "0",
 					["clientPhone"] = client.Phone
 				});
 			case "/action/client/requestsms.php":

@@ -199,6 +199,13 @@ namespace Android.Views
 			MeasuredHeight = measuredHeight;
 		}
 
+		/// <summary>Places the view: its size is the frame's.</summary>
+		public void Layout (int l, int t, int r, int b)
+		{
+			Width = r - l;
+			Height = b - t;
+		}
+
 		public virtual void Invalidate () { AndroidHost.ScheduleTraversal (); }
 
 		protected virtual void OnDraw (Canvas canvas) { }

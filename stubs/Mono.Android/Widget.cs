@@ -86,7 +86,7 @@ namespace Android.Widget
 
 		public TextPaint Paint { get; } = new TextPaint ();
 
-		public Android.Text.Layout Layout { get { return new Android.Text.Layout (text, Paint); } }
+		public new Android.Text.Layout Layout { get { return new Android.Text.Layout (text, Paint); } }
 
 		public void SetTextSize (ComplexUnitType unit, float size)
 		{

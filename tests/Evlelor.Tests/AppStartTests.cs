@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Evlelor.Tests
 {
-	// [A1] launch, [A2] first-start registration, [A3] sync, [A4] version check, [A10] card: on the device.
+	// [A1] launch, [A2] first-start registration, [A3] sync, [A4] version check, [A10] card, [A24] splash: on the device.
 	public class AppStartTests : IClassFixture<RegisteredFixture>
 	{
 		readonly RegisteredFixture server;
@@ -58,6 +58,17 @@ namespace Evlelor.Tests
 					Assert.Contains ("ActionDetailsView", screen);
 					Assert.Contains ("#actionsNameLabel \"Подарок за регистрацию\"", screen);
 				}
+			}
+		}
+
+		// [A24]
+		[Fact]
+		public void SplashScreenOpensTheMainActivityAndLeaves ()
+		{
+			using (var device = new Device (server.Url, null, "--activity", "SplashScreen")) {
+				string screen = device.Do ("screen");
+				Assert.Matches ("\\* activity: SplashScreen\n\\* finished: SplashScreen\n\\* activity: MainActivity\n", screen);
+				Assert.Contains ("[MainActivity]", screen);
 			}
 		}
 

@@ -1,8 +1,11 @@
+using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace Evlelor.Tests
 {
-	// [A12] actions, [A13] news, [A14] presents, [A16] shops with [A21] location, [A17] info, [A20] back key: on the device.
+	// [A12] actions, [A13] news, [A14] presents, [A16] shops with [A21] location, [A17] info, [A20] back key,
+	// [A22] pictures, [A23] the bundled content: on the device.
 	public class ContentScreenTests : IClassFixture<RegisteredFixture>
 	{
 		readonly RegisteredFixture server;
@@ -96,6 +99,47 @@ namespace Evlelor.Tests
 				device.Do ("key menu");
 				Assert.Contains ("#infoWebView html \"<div style=\"color:white; font-family: arial;\"><p>Evlelor — программа лояльности", device.Do ("tap menu_button_info"));
 				Assert.Contains ("[opened] android.intent.action.VIEW http://made-in.example/evlelor", device.Do ("tap madeInButton"));
+			}
+		}
+
+		int Requests (string record)
+		{
+			lock (server.Server.Records)
+				return server.Server.Records.Count (r => r == record);
+		}
+
+		[Fact]
+		public void ListPicturesAreDownloadedIntoTheFilesFolderAndTakenFromThereAtTheNextStart ()
+		{
+			string data;
+			using (Device device = server.Started ()) {
+				device.Do ("key menu");
+				device.Do ("tap menu_button_news");
+				data = device.Data;
+				Platform.Eventually (() => File.Exists (Path.Combine (data, "Documents", "img", "news1.png")) && File.Exists (Path.Combine (data, "Documents", "img", "news2.png")));
+				Platform.Eventually (() => device.Do ("screen").Split ("#NewsListImageView [image 200x200]").Length == 3);
+			}
+			int requests = Requests ("image news1.png");
+			using (var device = new Device (server.Url, data)) {
+				device.Do ("waitfor [dialog] Как часто вы у нас бываете?");
+				device.Do ("back");
+				device.Do ("key menu");
+				device.Do ("tap menu_button_news");
+				device.Do ("waitfor #NewsListImageView [image 200x200]");
+			}
+			Assert.Equal (requests, Requests ("image news1.png"));
+		}
+
+		[Fact]
+		public void AStartWithoutTheServerShowsTheBundledContent ()
+		{
+			using (Device device = server.Relaunch ("http://127.0.0.1:" + Platform.FreePort ())) {
+				string screen = device.Do ("key menu");
+				Assert.DoesNotContain ("[dialog]", screen);
+				Assert.Contains ("#MenuTextViewRow11 \"" + Registration.Name + "\"", screen);
+				string actions = device.Do ("tap menu_button_actions");
+				Assert.Contains ("#actionName \"Подарок за регистрацию\"", actions);
+				Assert.DoesNotContain ("Счастливые часы", actions);
 			}
 		}
 

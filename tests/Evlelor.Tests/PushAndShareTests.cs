@@ -44,7 +44,7 @@ namespace Evlelor.Tests
 		}
 	}
 
-	// [A18] push messages, [A19] the boot receiver: on the device.
+	// [A18] push messages, [A19] the boot receiver, [A25] the points screen: on the device.
 	public class PushTests : IClassFixture<RegisteredFixture>
 	{
 		readonly RegisteredFixture server;

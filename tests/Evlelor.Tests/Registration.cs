@@ -64,7 +64,7 @@ namespace Evlelor.Tests
 		public string Template { get; private set; }
 
 		/// <summary>The app started again on a copy of the registered device's data.</summary>
-		public Device Relaunch (params string[] options)
+		public Device Relaunch (string mainLink = null)
 		{
 			string copy = Platform.NewFolder ("device");
 			foreach (string file in Directory.GetFiles (Template, "*", SearchOption.AllDirectories)) {
@@ -72,7 +72,7 @@ namespace Evlelor.Tests
 				Directory.CreateDirectory (Path.GetDirectoryName (target));
 				File.Copy (file, target);
 			}
-			return new Device (Url, copy, options);
+			return new Device (mainLink ?? Url, copy);
 		}
 
 		/// <summary>The registered client's app started again, the interview after its sync put aside.</summary>
