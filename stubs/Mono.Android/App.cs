@@ -39,8 +39,6 @@ namespace Android.App
 		public bool MainLauncher { get; set; }
 		public bool HardwareAccelerated { get; set; }
 		public bool NoHistory { get; set; }
-		public string Label { get; set; }
-		public string Icon { get; set; }
 		public Android.Content.PM.ScreenOrientation ScreenOrientation { get; set; }
 	}
 
@@ -68,8 +66,6 @@ namespace Android.App
 		Window window;
 
 		public Intent Intent { get; set; }
-
-		public bool IsFinishing { get; private set; }
 
 		public Window Window { get { return window ?? (window = new Window (this)); } }
 
@@ -115,11 +111,7 @@ namespace Android.App
 
 		public void RunOnUiThread (Action action) { AndroidHost.RunOnUiThread (action); }
 
-		public virtual void Finish ()
-		{
-			IsFinishing = true;
-			AndroidHost.FinishActivity (this);
-		}
+		public virtual void Finish () { AndroidHost.FinishActivity (this); }
 
 		public virtual void OnBackPressed () { Finish (); }
 
@@ -195,12 +187,6 @@ namespace Android.App
 				AndroidHost.Notifications.Add (new KeyValuePair<int, Notification> (id, notification));
 			}
 			AndroidHost.Event ("notification: " + notification.ContentTitle + " | " + notification.ContentText);
-		}
-
-		public void Cancel (int id)
-		{
-			lock (AndroidHost.Notifications)
-				AndroidHost.Notifications.RemoveAll (n => n.Key == id);
 		}
 	}
 
@@ -363,13 +349,7 @@ namespace Android.Support.V4.App
 
 		public class BigTextStyle : Style
 		{
-			public string Text { get; private set; }
-
-			public BigTextStyle BigText (string text)
-			{
-				Text = text;
-				return this;
-			}
+			public BigTextStyle BigText (string text) { return this; }
 		}
 
 		public class Builder : Java.Lang.Object

@@ -15,16 +15,7 @@ namespace Xamarin.Auth
 {
 	public class Account
 	{
-		public Account () : this (string.Empty) { }
-
-		public Account (string username)
-		{
-			Username = username;
-			Properties = new Dictionary<string, string> ();
-		}
-
 		public string Username { get; set; }
-		public Dictionary<string, string> Properties { get; set; }
 	}
 
 	public class AuthenticatorCompletedEventArgs : EventArgs
@@ -62,11 +53,7 @@ namespace Xamarin.Auth
 		/// <summary>The device's sign-in: an account with that name and a token, or cancelled (null).</summary>
 		internal void Complete (string accountName)
 		{
-			Account account = null;
-			if (accountName != null) {
-				account = new Account (accountName);
-				account.Properties ["access_token"] = Guid.NewGuid ().ToString ("N");
-			}
+			Account account = accountName == null ? null : new Account { Username = accountName };
 			AndroidHost.Event ("signed in: " + (accountName ?? "cancelled"));
 			if (Completed != null)
 				Completed (this, new AuthenticatorCompletedEventArgs (account));

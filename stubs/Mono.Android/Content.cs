@@ -50,13 +50,7 @@ namespace Android.Content
 
 		public virtual void StartActivity (Intent intent) { AndroidHost.StartActivity (intent); }
 
-		public virtual ComponentName StartService (Intent intent)
-		{
-			AndroidHost.StartService (intent);
-			return null;
-		}
-
-		public virtual void SendBroadcast (Intent intent) { AndroidHost.SendBroadcast (intent); }
+		public virtual void StartService (Intent intent) { AndroidHost.StartService (intent); }
 
 		public Resources Resources { get { return resources ?? (resources = new Resources ()); } }
 
@@ -75,8 +69,6 @@ namespace Android.Content
 			return SharedPreferences.Get (name);
 		}
 	}
-
-	public class ComponentName : Java.Lang.Object { }
 
 	public class ActivityNotFoundException : Java.Lang.RuntimeException
 	{
@@ -106,8 +98,6 @@ namespace Android.Content
 
 		public Android.Net.Uri Data { get; set; }
 
-		public string Package { get; private set; }
-
 		public Type ComponentType { get; private set; }
 
 		/// <summary>The sign-in page that this intent opens (Xamarin.Auth).</summary>
@@ -115,11 +105,7 @@ namespace Android.Content
 
 		public Bundle Extras { get { return extras == null ? null : new Bundle (extras); } }
 
-		public Intent SetPackage (string packageName)
-		{
-			Package = packageName;
-			return this;
-		}
+		public Intent SetPackage (string packageName) { return this; }
 
 		public Intent SetClass (Context packageContext, Type type)
 		{
@@ -164,16 +150,13 @@ namespace Android.Content
 	{
 		public abstract void OnReceive (Context context, Intent intent);
 
-		public Result ResultCode { get; private set; }
-
-		public void SetResult (Result code, string data, Bundle extras) { ResultCode = code; }
+		public void SetResult (Result code, string data, Bundle extras) { }
 	}
 
 	[AttributeUsage (AttributeTargets.Class)]
 	public class BroadcastReceiverAttribute : Attribute
 	{
 		public string Permission { get; set; }
-		public bool Enabled { get; set; }
 	}
 
 	[AttributeUsage (AttributeTargets.Class, AllowMultiple = true)]
@@ -188,9 +171,7 @@ namespace Android.Content
 	{
 		bool GetBoolean (string key, bool defValue);
 		int GetInt (string key, int defValue);
-		long GetLong (string key, long defValue);
 		string GetString (string key, string defValue);
-		bool Contains (string key);
 		ISharedPreferencesEditor Edit ();
 	}
 
@@ -198,11 +179,8 @@ namespace Android.Content
 	{
 		ISharedPreferencesEditor PutBoolean (string key, bool value);
 		ISharedPreferencesEditor PutInt (string key, int value);
-		ISharedPreferencesEditor PutLong (string key, long value);
 		ISharedPreferencesEditor PutString (string key, string value);
-		ISharedPreferencesEditor Remove (string key);
 		bool Commit ();
-		void Apply ();
 	}
 
 	/// <summary>Shared preferences in &lt;data&gt;/shared_prefs/&lt;name&gt;.xml, the format Android keeps them in.</summary>
@@ -234,7 +212,6 @@ namespace Android.Content
 				case "string": values [key] = e.Value; break;
 				case "boolean": values [key] = (bool)e.Attribute ("value"); break;
 				case "int": values [key] = (int)e.Attribute ("value"); break;
-				case "long": values [key] = (long)e.Attribute ("value"); break;
 				}
 			}
 		}
@@ -249,9 +226,7 @@ namespace Android.Content
 
 		public bool GetBoolean (string key, bool defValue) { return Get (key, defValue); }
 		public int GetInt (string key, int defValue) { return Get (key, defValue); }
-		public long GetLong (string key, long defValue) { return Get (key, defValue); }
 		public string GetString (string key, string defValue) { return Get (key, defValue); }
-		public bool Contains (string key) { lock (values) return values.ContainsKey (key); }
 
 		public ISharedPreferencesEditor Edit () { return new Editor (this); }
 
@@ -263,7 +238,7 @@ namespace Android.Content
 					if (pair.Value is string)
 						root.Add (new XElement ("string", new XAttribute ("name", pair.Key), pair.Value));
 					else
-						root.Add (new XElement (pair.Value is bool ? "boolean" : pair.Value is int ? "int" : "long",
+						root.Add (new XElement (pair.Value is bool ? "boolean" : "int",
 							new XAttribute ("name", pair.Key), new XAttribute ("value", pair.Value.ToString ().ToLowerInvariant ())));
 				}
 				Directory.CreateDirectory (Path.GetDirectoryName (file));
@@ -286,25 +261,17 @@ namespace Android.Content
 
 			public ISharedPreferencesEditor PutBoolean (string key, bool value) { return Put (key, value); }
 			public ISharedPreferencesEditor PutInt (string key, int value) { return Put (key, value); }
-			public ISharedPreferencesEditor PutLong (string key, long value) { return Put (key, value); }
 			public ISharedPreferencesEditor PutString (string key, string value) { return Put (key, value); }
-			public ISharedPreferencesEditor Remove (string key) { return Put (key, null); }
 
 			public bool Commit ()
 			{
 				lock (prefs.values) {
-					foreach (var change in changes) {
-						if (change.Value == null)
-							prefs.values.Remove (change.Key);
-						else
-							prefs.values [change.Key] = change.Value;
-					}
+					foreach (var change in changes)
+						prefs.values [change.Key] = change.Value;
 					prefs.Save ();
 				}
 				return true;
 			}
-
-			public void Apply () { Commit (); }
 		}
 	}
 }
@@ -317,23 +284,15 @@ namespace Android.Content.PM
 
 	public class PackageInfo : Java.Lang.Object
 	{
-		public string PackageName { get; internal set; }
 		public string VersionName { get; internal set; }
-		public int VersionCode { get; internal set; }
 	}
 
+	/// <summary>Knows the one app installed, from its manifest.</summary>
 	public class PackageManager : Java.Lang.Object
 	{
 		public PackageInfo GetPackageInfo (string packageName, PackageInfoFlags flags)
 		{
-			if (packageName != AndroidHost.PackageName)
-				throw new NameNotFoundException (packageName);
-			return new PackageInfo { PackageName = packageName, VersionName = AndroidHost.VersionName, VersionCode = AndroidHost.VersionCode };
-		}
-
-		public class NameNotFoundException : Java.Lang.Exception
-		{
-			public NameNotFoundException (string message) : base (message) { }
+			return new PackageInfo { VersionName = AndroidHost.VersionName };
 		}
 	}
 }

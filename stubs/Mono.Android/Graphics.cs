@@ -16,11 +16,8 @@ namespace Android.Graphics
 
 		public Color (int argb) { this.argb = argb; }
 
-		public Color (byte r, byte g, byte b, byte a = 255) { argb = a << 24 | r << 16 | g << 8 | b; }
-
 		public static Color Transparent { get { return new Color (0); } }
 		public static Color Black { get { return new Color (unchecked((int)0xFF000000)); } }
-		public static Color White { get { return new Color (unchecked((int)0xFFFFFFFF)); } }
 
 		public int ToArgb () { return argb; }
 	}
@@ -66,8 +63,6 @@ namespace Android.Graphics
 
 		public string Name { get; private set; }
 
-		public static Typeface Default { get; } = new Typeface ("sans-serif");
-
 		public static Typeface CreateFromAsset (AssetManager mgr, string path)
 		{
 			try {
@@ -81,15 +76,14 @@ namespace Android.Graphics
 
 	public class Paint : Java.Lang.Object
 	{
-		public enum Style { Fill = 0, Stroke = 1, FillAndStroke = 2 }
+		public enum Style { Fill = 0 }
 
-		public Style CurrentStyle { get; private set; }
 		public Color Color { get; set; }
 		public Typeface Typeface { get; private set; }
 		public IList<int> DrawableState { get; set; }
 		public float TextSize { get; set; }
 
-		public void SetStyle (Style style) { CurrentStyle = style; }
+		public void SetStyle (Style style) { }
 
 		public Typeface SetTypeface (Typeface typeface) { return Typeface = typeface; }
 	}
@@ -158,7 +152,6 @@ namespace Android.Graphics
 
 		public int Width { get; private set; }
 		public int Height { get; private set; }
-		public bool IsRecycled { get; private set; }
 
 		/// <summary>True when the pixels are known (made in memory), not only the size read from a file.</summary>
 		public bool HasPixels { get { return pixels != null; } }
@@ -183,7 +176,7 @@ namespace Android.Graphics
 				Array.Copy (pixels, (y + row) * Width + x, target, offset + row * stride, width);
 		}
 
-		public void Recycle () { IsRecycled = true; }
+		public void Recycle () { }
 
 		/// <summary>Writes the bitmap as a PNG (grey, 8 bits); a picture known only by its size is white.</summary>
 		public bool Compress (CompressFormat format, int quality, Stream stream)

@@ -9,13 +9,7 @@ namespace Java.Lang
 	{
 		public Object () { }
 
-		public Object (IntPtr handle, Android.Runtime.JniHandleOwnership transfer) { }
-
-		public object Value { get; private set; }
-
-		public static implicit operator Object (bool value) { return new Object { Value = value }; }
-		public static implicit operator Object (int value) { return new Object { Value = value }; }
-		public static implicit operator Object (string value) { return new Object { Value = value }; }
+		public static implicit operator Object (bool value) { return new Object (); }
 
 		public void Dispose () { Dispose (true); }
 
@@ -104,12 +98,7 @@ namespace Java.Net
 		static readonly HttpClient client = new HttpClient ();
 		readonly string spec;
 
-		public URL (string spec)
-		{
-			if (!Uri.IsWellFormedUriString (spec, UriKind.Absolute))
-				throw new MalformedURLException (spec);
-			this.spec = spec;
-		}
+		public URL (string spec) { this.spec = spec; }
 
 		public Stream OpenStream ()
 		{
@@ -119,11 +108,6 @@ namespace Java.Net
 				throw new Java.IO.IOException (e.GetBaseException ().Message);
 			}
 		}
-	}
-
-	public class MalformedURLException : Java.IO.IOException
-	{
-		public MalformedURLException (string message) : base (message) { }
 	}
 }
 

@@ -8,7 +8,7 @@ using Android.Runtime;
 
 namespace Android.Locations
 {
-	public enum Accuracy { Fine = 1, Coarse = 2 }
+	public enum Accuracy { Fine = 1 }
 
 	public enum Availability { OutOfService = 0, TemporarilyUnavailable = 1, Available = 2 }
 
@@ -27,9 +27,8 @@ namespace Android.Locations
 
 	public class Location : Java.Lang.Object
 	{
-		public Location (string provider) { Provider = provider; }
+		public Location (string provider) { }
 
-		public string Provider { get; private set; }
 		public double Latitude { get; set; }
 		public double Longitude { get; set; }
 

@@ -33,8 +33,6 @@ namespace Android.OS
 			return values.TryGetValue (key, out value) && value != null ? value.ToString () : null;
 		}
 
-		public void PutString (string key, string value) { values [key] = value; }
-
 		public ICollection<string> KeySet () { return values.Keys.ToList (); }
 
 		public override string ToString ()
@@ -70,7 +68,7 @@ namespace Android.OS
 		}
 	}
 
-	public enum BuildVersionCodes { GingerbreadMr1 = 10, Kitkat = 19 }
+	public enum BuildVersionCodes { Kitkat = 19 }
 
 	public static class Build
 	{
@@ -97,8 +95,6 @@ namespace Android.OS
 		{
 			int count;
 
-			public bool IsHeld { get { return count > 0; } }
-
 			public void Acquire () { System.Threading.Interlocked.Increment (ref count); }
 
 			public void Release ()
@@ -124,13 +120,6 @@ namespace Android.Net
 		Uri (string text) { this.text = text; }
 
 		public static Uri Parse (string uriString) { return new Uri (uriString); }
-
-		public string Scheme {
-			get {
-				int colon = text == null ? -1 : text.IndexOf (':');
-				return colon < 0 ? null : text.Substring (0, colon);
-			}
-		}
 
 		public override string ToString () { return text; }
 	}
@@ -160,7 +149,7 @@ namespace Android.Util
 		public float Density { get { return AndroidHost.Density; } }
 	}
 
-	public enum ComplexUnitType { Px = 0, Dip = 1, Sp = 2 }
+	public enum ComplexUnitType { Px = 0, Dip = 1 }
 
 	public static class TypedValue
 	{

@@ -44,7 +44,6 @@ namespace Android.Runtime
 		public static string FilesDirectory { get; private set; }
 		public static string PackageName { get; private set; }
 		public static string VersionName { get; private set; }
-		public static int VersionCode { get; private set; }
 
 		public static bool NetworkConnected = true;
 		public static readonly List<string> LocationProviders = new List<string> { "gps", "network" };
@@ -81,7 +80,6 @@ namespace Android.Runtime
 			XNamespace android = "http://schemas.android.com/apk/res/android";
 			PackageName = (string)manifest.Attribute ("package");
 			VersionName = (string)manifest.Attribute (android + "versionName") ?? "1.0";
-			VersionCode = int.Parse ((string)manifest.Attribute (android + "versionCode") ?? "1");
 
 			var designer = app.GetCustomAttribute<ResourceDesignerAttribute> ();
 			resourceClass = designer == null ? null : app.GetType (designer.FullName);

@@ -19,27 +19,11 @@ namespace Android.Views
 
 	public enum Keycode { Back = 4, Menu = 82 }
 
-	public enum KeyEventActions { Down = 0, Up = 1 }
-
-	public enum MotionEventActions { Down = 0, Up = 1 }
+	public enum KeyEventActions { Down = 0 }
 
 	public class KeyEvent : Java.Lang.Object
 	{
-		public KeyEvent (KeyEventActions action, Keycode code)
-		{
-			Action = action;
-			KeyCode = code;
-		}
-
-		public KeyEventActions Action { get; private set; }
-		public Keycode KeyCode { get; private set; }
-	}
-
-	public class MotionEvent : Java.Lang.Object
-	{
-		public MotionEvent (MotionEventActions action) { Action = action; }
-
-		public MotionEventActions Action { get; private set; }
+		public KeyEvent (KeyEventActions action, Keycode code) { }
 	}
 
 	public interface IViewParent { }
@@ -105,26 +89,17 @@ namespace Android.Views
 			return true;
 		}
 
-		/// <summary>Delivers a touch (down, then up) to the touch handlers; false when there are none.</summary>
+		/// <summary>Delivers a touch to the touch handlers; false when there are none.</summary>
 		public bool DispatchTouch ()
 		{
 			if (Touch == null)
 				return false;
-			Touch (this, new TouchEventArgs (true, new MotionEvent (MotionEventActions.Down)));
-			Touch (this, new TouchEventArgs (true, new MotionEvent (MotionEventActions.Up)));
+			Touch (this, new TouchEventArgs ());
 			return true;
 		}
 
 		public class TouchEventArgs : EventArgs
 		{
-			public TouchEventArgs (bool handled, MotionEvent e)
-			{
-				Handled = handled;
-				Event = e;
-			}
-
-			public bool Handled { get; set; }
-			public MotionEvent Event { get; private set; }
 		}
 
 		public T FindViewById<T> (int id) where T : View
@@ -136,35 +111,16 @@ namespace Android.Views
 
 		internal virtual View FindViewTraversal (int id) { return Id == id ? this : null; }
 
-		#region Focus and keyboard
+		// No keyboard on the device: focus only takes the keyboard's place.
+		public bool RequestFocus () { return true; }
 
-		public bool IsFocused { get; private set; }
-
-		public bool RequestFocus ()
-		{
-			IsFocused = true;
-			return true;
-		}
-
-		public void ClearFocus () { IsFocused = false; }
+		public void ClearFocus () { }
 
 		public IBinder WindowToken { get { return null; } }
 
-		#endregion
+		public void StartAnimation (Android.Views.Animations.Animation animation) { animation.Run (); }
 
-		#region Animation
-
-		public Android.Views.Animations.Animation Animation { get; private set; }
-
-		public void StartAnimation (Android.Views.Animations.Animation animation)
-		{
-			Animation = animation;
-			animation.Run (this);
-		}
-
-		public void ClearAnimation () { Animation = null; }
-
-		#endregion
+		public void ClearAnimation () { }
 
 		#region Measure, layout and draw
 
@@ -174,11 +130,10 @@ namespace Android.Views
 		public int MeasuredHeight { get; private set; }
 		public bool WillNotDraw { get; private set; }
 		public bool DrawingCacheEnabled { get; set; }
-		public Color BackgroundColor { get; private set; }
 
 		public void SetWillNotDraw (bool willNotDraw) { WillNotDraw = willNotDraw; }
 
-		public virtual void SetBackgroundColor (Color color) { BackgroundColor = color; }
+		public virtual void SetBackgroundColor (Color color) { }
 
 		public int[] GetDrawableState () { return new int[0]; }
 
@@ -514,7 +469,7 @@ namespace Android.Views.Animations
 
 		public event EventHandler<AnimationEndEventArgs> AnimationEnd;
 
-		internal void Run (View view)
+		internal void Run ()
 		{
 			AndroidHost.Post (() => {
 				if (AnimationStart != null)

@@ -13,7 +13,7 @@ using Android.Views;
 
 namespace Android.Text
 {
-	public enum InputTypes { ClassText = 1, ClassNumber = 2, ClassPhone = 3 }
+	public enum InputTypes { ClassPhone = 3 }
 
 	public class AfterTextChangedEventArgs : EventArgs
 	{
@@ -116,19 +116,16 @@ namespace Android.Widget
 
 		public EditText (Context context, IAttributeSet attrs) : base (context, attrs) { }
 
-		public int SelectionStart { get; private set; }
-
 		public void SetSelection (int index)
 		{
 			if (index < 0 || index > Text.Length)
 				throw new IndexOutOfRangeException ("setSelection(" + index + ") out of bounds");
-			SelectionStart = index;
 		}
 	}
 
 	public class ImageView : View
 	{
-		public enum ScaleType { Center, CenterCrop, CenterInside, FitCenter, FitXy }
+		public enum ScaleType { CenterCrop }
 
 		public ImageView (Context context) : base (context) { }
 
@@ -138,12 +135,10 @@ namespace Android.Widget
 
 		public Drawable Drawable { get; private set; }
 
-		public ScaleType CurrentScaleType { get; private set; }
-
 		/// <summary>The drawable resource's name, when the picture came from one.</summary>
 		public string ResourceName { get; private set; }
 
-		public void SetScaleType (ScaleType scaleType) { CurrentScaleType = scaleType; }
+		public void SetScaleType (ScaleType scaleType) { }
 
 		public void SetImageResource (int resId)
 		{
@@ -372,13 +367,11 @@ namespace Android.Webkit
 
 		public WebSettings Settings { get; } = new WebSettings ();
 
-		public WebViewClient Client { get; private set; }
-
 		public string Url { get; private set; }
 
 		public string Html { get; private set; }
 
-		public void SetWebViewClient (WebViewClient client) { Client = client; }
+		public void SetWebViewClient (WebViewClient client) { }
 
 		public void LoadUrl (string url)
 		{

@@ -32,11 +32,6 @@ namespace Evlelor.Tests
 			server.UseForCore ();
 		}
 
-		static int Requests (ServerFixture server, string record)
-		{
-			lock (server.Server.Records)
-				return server.Server.Records.Count (r => r == record);
-		}
 
 		[Fact]
 		public void PicturesAreKeptInTheirFileAndDecodedWithASampleSize ()
@@ -46,9 +41,9 @@ namespace Evlelor.Tests
 			Assert.Equal (200, bitmap.Width);
 			string file = System.IO.Path.Combine (Environment.GetFolderPath (Environment.SpecialFolder.Personal), "img", "component.png");
 			Assert.True (File.Exists (file));
-			int requests = Requests (server, "image component.png");
+			int requests = server.Requests ("image component.png");
 			Assert.Equal (200, ImageUtility.getImageBitmap (url).Height);
-			Assert.Equal (requests, Requests (server, "image component.png"));
+			Assert.Equal (requests, server.Requests ("image component.png"));
 			Assert.Null (ImageUtility.getImageBitmap (" "));
 
 			Assert.Equal (50, ImageUtility.DecodeSmallFile (file, 50, 50).Width);
@@ -100,7 +95,7 @@ namespace Evlelor.Tests
 			string path = DownloadService.DownloadPDFDocument (server.Url + "/images/menu%20one.pdf");
 			Assert.StartsWith ("%PDF", File.ReadAllText (path));
 			Assert.Equal (path, DownloadService.DownloadPDFDocument (server.Url + "/images/menu one.pdf"));
-			Assert.Equal (1, Requests (server, "image menu%20one.pdf"));
+			Assert.Equal (1, server.Requests ("image menu%20one.pdf"));
 			Assert.Equal (string.Empty, DownloadService.DownloadPDFDocument (null));
 		}
 

@@ -102,11 +102,6 @@ namespace Evlelor.Tests
 			}
 		}
 
-		int Requests (string record)
-		{
-			lock (server.Server.Records)
-				return server.Server.Records.Count (r => r == record);
-		}
 
 		[Fact]
 		public void ListPicturesAreDownloadedIntoTheFilesFolderAndTakenFromThereAtTheNextStart ()
@@ -119,7 +114,7 @@ namespace Evlelor.Tests
 				Platform.Eventually (() => File.Exists (Path.Combine (data, "Documents", "img", "news1.png")) && File.Exists (Path.Combine (data, "Documents", "img", "news2.png")));
 				Platform.Eventually (() => device.Do ("screen").Split ("#NewsListImageView [image 200x200]").Length == 3);
 			}
-			int requests = Requests ("image news1.png");
+			int requests = server.Requests ("image news1.png");
 			using (var device = new Device (server.Url, data)) {
 				device.Do ("waitfor [dialog] Как часто вы у нас бываете?");
 				device.Do ("back");
@@ -127,7 +122,7 @@ namespace Evlelor.Tests
 				device.Do ("tap menu_button_news");
 				device.Do ("waitfor #NewsListImageView [image 200x200]");
 			}
-			Assert.Equal (requests, Requests ("image news1.png"));
+			Assert.Equal (requests, server.Requests ("image news1.png"));
 		}
 
 		[Fact]

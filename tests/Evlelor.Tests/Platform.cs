@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
@@ -101,6 +102,13 @@ namespace Evlelor.Tests
 				if (line.StartsWith ("SMS to " + phone + ": "))
 					code = line.Substring (line.LastIndexOf (' ') + 1);
 			return code;
+		}
+
+		/// <summary>How many times the server recorded this line.</summary>
+		public int Requests (string record)
+		{
+			lock (Server.Records)
+				return Server.Records.Count (r => r == record);
 		}
 
 		public void UseForCore ()

@@ -67,17 +67,29 @@ namespace Evlelor.Tests
 		{
 			using (var first = new Device (server.Url))
 				Registration.UpToEmail (first, server, digits);
+			Device device = RecoveryAsked (digits);
+			EnterRecoveryCode (device, server.LastSms (Registration.Phone (digits)));
+			device.Do ("waitfor Ваша карта была успешно восстановлена!");
+			device.Do ("dialog OK");
+			return device;
+		}
+
+		/// <summary>A new device asked to recover the card of the phone.</summary>
+		Device RecoveryAsked (string digits)
+		{
 			var device = new Device (server.Url);
 			device.Do ("waitfor ВОССТАНОВИТЬ КАРТУ");
 			Assert.Contains ("Шаг 1 из 2\\nВаш телефон", device.Do ("tap registration_form_restore_card_button"));
 			device.Do ("type registration_form_phone_field " + digits);
 			device.Press ("registration_form_phone_next_button");
-			device.Do ("waitfor #registration_form_sms_field");
-			device.Do ("type registration_form_sms_field " + server.LastSms (Registration.Phone (digits)));
-			device.Press ("registration_form_sms_next_button");
-			device.Do ("waitfor Ваша карта была успешно восстановлена!");
-			device.Do ("dialog OK");
 			return device;
+		}
+
+		static void EnterRecoveryCode (Device device, string code)
+		{
+			device.Do ("waitfor #registration_form_sms_field");
+			device.Do ("type registration_form_sms_field " + code);
+			device.Press ("registration_form_sms_next_button");
 		}
 
 		[Fact]
@@ -121,35 +133,18 @@ namespace Evlelor.Tests
 		[Fact]
 		public void RecoveryRefusesAnUnknownPhoneAndAWrongOrExpiredCode ()
 		{
-			using (var device = new Device (server.Url)) {
-				device.Do ("waitfor ВОССТАНОВИТЬ КАРТУ");
-				device.Do ("tap registration_form_restore_card_button");
-				device.Do ("type registration_form_phone_field 9165550599");
-				device.Press ("registration_form_phone_next_button");
+			using (Device device = RecoveryAsked ("9165550599"))
 				device.Do ("waitfor Клиент с данным номером не найден. Введите другой номер или обратитесь в службу технической поддержки.");
-			}
 			using (var first = new Device (server.Url))
 				Registration.UpToEmail (first, server, "9165550505");
-			using (var device = new Device (server.Url)) {
-				device.Do ("waitfor ВОССТАНОВИТЬ КАРТУ");
-				device.Do ("tap registration_form_restore_card_button");
-				device.Do ("type registration_form_phone_field 9165550505");
-				device.Press ("registration_form_phone_next_button");
-				device.Do ("waitfor #registration_form_sms_field");
-				device.Do ("type registration_form_sms_field " + (server.LastSms ("+7 (916) 555-05-05") == "1111" ? "2222" : "1111"));
-				device.Press ("registration_form_sms_next_button");
+			using (Device device = RecoveryAsked ("9165550505")) {
+				EnterRecoveryCode (device, server.LastSms ("+7 (916) 555-05-05") == "1111" ? "2222" : "1111");
 				device.Do ("waitfor Указан неверный SMS-код. Попробуйте корректно ввести код из SMS и повторить еще раз.");
 			}
 			server.Server.RecoveryCodeLifetime = System.TimeSpan.Zero;
 			try {
-				using (var device = new Device (server.Url)) {
-					device.Do ("waitfor ВОССТАНОВИТЬ КАРТУ");
-					device.Do ("tap registration_form_restore_card_button");
-					device.Do ("type registration_form_phone_field 9165550505");
-					device.Press ("registration_form_phone_next_button");
-					device.Do ("waitfor #registration_form_sms_field");
-					device.Do ("type registration_form_sms_field " + server.LastSms ("+7 (916) 555-05-05"));
-					device.Press ("registration_form_sms_next_button");
+				using (Device device = RecoveryAsked ("9165550505")) {
+					EnterRecoveryCode (device, server.LastSms ("+7 (916) 555-05-05"));
 					device.Do ("waitfor Время ожидания истекло. Запросите SMS-код еще раз.");
 					Assert.Contains ("#registration_form_phone_field", device.Do ("dialog OK"));
 				}

@@ -159,10 +159,9 @@ namespace Evlelor.Tests
 			Assert.Equal (0, form.Loading);
 		}
 
-		[Fact]
-		public void RecoveryFindsTheCardByItsConfirmedPhone ()
+		/// <summary>A card named and with its phone confirmed, left at the email step; then a new card on this device. Returns the first card's number.</summary>
+		string CardWithConfirmedPhone (string phone)
 		{
-			const string phone = "+7 (916) 555-20-02";
 			form.StartRegistrationPressed ();
 			form.Name = "Анна";
 			Next (Block.Phone);
@@ -172,6 +171,14 @@ namespace Evlelor.Tests
 			Next (Block.Email);
 			string number = ClientService.ClientNumber;
 			Assert.True (RemoteBusinessService.ClientRegister (null, null));
+			return number;
+		}
+
+		[Fact]
+		public void RecoveryFindsTheCardByItsConfirmedPhone ()
+		{
+			const string phone = "+7 (916) 555-20-02";
+			string number = CardWithConfirmedPhone (phone);
 
 			form.RecoverCardPressed ();
 			Assert.Equal (ClientRegStatus.CARD_CONFIRMATION, ClientService.ClientRegStatus);
@@ -196,14 +203,7 @@ namespace Evlelor.Tests
 		public void AnExpiredRecoveryCodeSendsTheFormBackToThePhone ()
 		{
 			const string phone = "+7 (916) 555-30-03";
-			form.StartRegistrationPressed ();
-			form.Name = "Анна";
-			Next (Block.Phone);
-			form.Phone = phone;
-			Next (Block.ConfirmSMS);
-			form.ConfirmSMS = server.LastSms (phone);
-			Next (Block.Email);
-			Assert.True (RemoteBusinessService.ClientRegister (null, null));
+			CardWithConfirmedPhone (phone);
 
 			form.RecoverCardPressed ();
 			server.Server.RecoveryCodeLifetime = TimeSpan.Zero;
