@@ -266,8 +266,12 @@ namespace Android.Content
 			public bool Commit ()
 			{
 				lock (prefs.values) {
-					foreach (var change in changes)
-						prefs.values [change.Key] = change.Value;
+					foreach (var change in changes) {
+						if (change.Value == null)
+							prefs.values.Remove (change.Key);
+						else
+							prefs.values [change.Key] = change.Value;
+					}
 					prefs.Save ();
 				}
 				return true;
