@@ -33,8 +33,12 @@ namespace LoyaltyServer
 		/// <summary>How long a recovery code may be used.</summary>
 		public TimeSpan RecoveryCodeLifetime = TimeSpan.FromMinutes (5);
 
-		/// <summary>What the server recorded (shares, grades, poll answers and ends, uploads), a line each.</summary>
-		public readonly List<string> Records = new List<string> ();
+		readonly List<string> records = new List<string> ();
+
+		/// <summary>What the server recorded (client updates, shares, grades, poll answers and ends, pictures, uploads), a line each.</summary>
+		public string[] Records {
+			get { lock (records) return records.ToArray (); }
+		}
 
 		class Client
 		{
@@ -89,8 +93,7 @@ namespace LoyaltyServer
 			try {
 				if (path.StartsWith ("/images/")) {
 					string name = path.Substring (8);
-					lock (state)
-						Record ("image " + name);
+					Record ("image " + name);
 					Respond (context, 200, name.EndsWith (".pdf") ? "application/pdf" : "image/png", name.EndsWith (".pdf") ? BlankPdf () : BlankPng);
 					return;
 				}
@@ -140,7 +143,8 @@ namespace LoyaltyServer
 
 		void Record (string line)
 		{
-			Records.Add (line);
+			lock (records)
+				records.Add (line);
 			Console.WriteLine (line);
 		}
 

@@ -40,7 +40,7 @@ namespace Evlelor.Tests
 				string id = System.Text.RegularExpressions.Regex.Match (prefs, "name=\"ID\">([0-9]+)<").Groups [1].Value;
 				Assert.Matches ("<string name=\"SIGNATURE\">[0-9a-f]{32}</string>", prefs);
 				Assert.Contains ("update client=" + id + " appVersion=20160111", server.Server.Records);
-				Assert.Contains (server.Server.Records, r => r.StartsWith ("update client=" + id + " androidDeviceToken=APA91b"));
+				Platform.Eventually (() => server.Server.Records.Any (r => r.StartsWith ("update client=" + id + " androidDeviceToken=APA91b")));
 			}
 		}
 

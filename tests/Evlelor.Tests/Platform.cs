@@ -107,8 +107,7 @@ namespace Evlelor.Tests
 		/// <summary>How many times the server recorded this line.</summary>
 		public int Requests (string record)
 		{
-			lock (Server.Records)
-				return Server.Records.Count (r => r == record);
+			return Server.Records.Count (r => r == record);
 		}
 
 		public void UseForCore ()
