@@ -120,14 +120,14 @@ namespace AndroidDevice
 					return null;
 				}
 			case "dialog": {
-					Dialog dialog = Dialogs ().LastOrDefault (d => d.Buttons.Any (b => b.Key == rest));
+					Dialog dialog = Screen.Dialogs ().LastOrDefault (d => d.Buttons.Any (b => b.Key == rest));
 					if (dialog == null)
 						return "error: no dialog with a button " + rest;
 					AndroidHost.Post (() => dialog.PressButton (rest));
 					return null;
 				}
 			case "choose": {
-					Dialog dialog = Dialogs ().LastOrDefault (d => d.Items != null);
+					Dialog dialog = Screen.Dialogs ().LastOrDefault (d => d.Items != null);
 					if (dialog == null)
 						return "error: no dialog with items";
 					AndroidHost.Post (() => dialog.ChooseItem (int.Parse (t [1]) - 1));
@@ -135,7 +135,7 @@ namespace AndroidDevice
 				}
 			case "back":
 				AndroidHost.Post (() => {
-					Dialog dialog = Dialogs ().LastOrDefault ();
+					Dialog dialog = Screen.Dialogs ().LastOrDefault ();
 					if (dialog != null) {
 						if (dialog.Cancelable)
 							dialog.Cancel ();
@@ -148,7 +148,7 @@ namespace AndroidDevice
 				if (t [1] != "menu")
 					return "error: no key " + t [1];
 				AndroidHost.Post (() => {
-					if (Dialogs ().Count == 0)
+					if (Screen.Dialogs ().Count == 0)
 						AndroidHost.CurrentActivity.OnKeyDown (Keycode.Menu, new KeyEvent (KeyEventActions.Down, Keycode.Menu));
 				});
 				return null;
@@ -206,12 +206,6 @@ namespace AndroidDevice
 			default:
 				return "error: unknown command " + t [0];
 			}
-		}
-
-		static List<Dialog> Dialogs ()
-		{
-			lock (AndroidHost.Dialogs)
-				return AndroidHost.Dialogs.ToList ();
 		}
 
 		/// <summary>Acts on the n-th view with the id, or the nearest ancestor that handles the event, as touch does.</summary>

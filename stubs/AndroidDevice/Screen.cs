@@ -46,7 +46,8 @@ namespace AndroidDevice
 			return found;
 		}
 
-		static List<Dialog> Dialogs ()
+		/// <summary>The dialogs showing, the topmost last.</summary>
+		public static List<Dialog> Dialogs ()
 		{
 			lock (AndroidHost.Dialogs)
 				return AndroidHost.Dialogs.ToList ();
