@@ -39,6 +39,10 @@ namespace Evlelor.Tests
 				device.Do ("key menu");
 				Assert.Contains ("CardView", device.Do ("tap RightPannelTextView1"));
 				device.Do ("key menu");
+				string pdf = device.Do ("tap menu_button_row3");
+				Assert.Contains ("PDFView", pdf);
+				Assert.Contains ("#pdfWebView url http://docs.google.com/gview?embedded=true&url=" + server.Url + "/images/menu.pdf", pdf);
+				device.Do ("key menu");
 				Assert.Contains ("[opened] android.intent.action.CALL tel:+74951234567", device.Do ("tap menu_button_row1"));
 			}
 		}

@@ -149,6 +149,11 @@ namespace Evlelor.App
 				GoTo(ShopListView.Instance);
 			};
 
+			Button btMenu = view.FindViewById<Button>(Resource.Id.menu_button_row3);
+			btMenu.Click += delegate(object sender, EventArgs e) {
+				GoTo(PDFView.Instance);
+			};
+
 			Button showHideView = view.FindViewById<Button>(Resource.Id.menu_button_hide);
 			showHideView.Click += delegate(object sender, EventArgs e) {
 			};
