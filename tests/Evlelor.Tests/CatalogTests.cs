@@ -110,6 +110,7 @@ namespace Evlelor.Tests
 			Assert.Equal ("100 г", items [2].GoodVariant.Name);
 			Assert.Equal (180, items [2].GoodVariant.Price);
 			Assert.Equal (100, items [0].GoodVariant.Price);
+			Assert.Equal (680, Basket.GetTotalPrice ());
 
 			Basket.DeleteItem (items [2].Id);
 			Assert.Equal (500, Basket.GetTotalPrice ());

@@ -82,7 +82,7 @@ namespace Evlelor.Core
         public static double GetTotalPrice()
         {            
             double totalPrice = 0;
-            string query = "SELECT sum(good.price*basket.number) as price FROM basket INNER JOIN good ON good.idGood=basket.idGood;";
+            string query = "SELECT sum(CASE WHEN CAST(goodvariant.price AS REAL) > 0 THEN goodvariant.price ELSE good.price END*basket.number) as price FROM basket INNER JOIN good ON good.idGood=basket.idGood LEFT OUTER JOIN goodvariant on basket.idGoodVariant=goodvariant.idGoodVariant;";
             Console.WriteLine(query);
             using (SqliteCommand cmdSelect = DBManager.GetConnection().CreateCommand())
             {
