@@ -18,7 +18,7 @@ namespace Evlelor.App
 
 		public static string APP_NAME_IPHONE = "com.garlenex.renrorex.iphone";
 		public static string APP_NAME_ANDROID = "com.garlenex.renrorex.android";
-		public static string MAIN_LINK = Environment.GetEnvironmentVariable ("EVLELOR_MAIN_LINK") ?? "http://sync.loyalty.example";
+		public static string MAIN_LINK = Environment.GetEnvironmentVariable ("EVLELOR_MAIN_LINK") ?? "https://sync.loyalty.example";
 		public static string GOOGLE_ANALYTICS_TRACKING_ID = "YOUR_GA_TRACKING_ID";
 
 		public static bool DEV_RESET_ICLOUD = false;

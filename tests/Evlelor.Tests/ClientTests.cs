@@ -99,7 +99,7 @@ namespace Evlelor.Tests
 		}
 
 		[Fact]
-		public void UnreachableServerFailsEveryCall ()
+		public void UnreachableServerOrAnUnreadableOrRefusingReplyFailsTheCall ()
 		{
 			RemoteBusinessService.MAIN_LINK = "http://127.0.0.1:" + Platform.FreePort ();
 			bool? finished = null;
@@ -109,6 +109,18 @@ namespace Evlelor.Tests
 			Assert.False (Platform.Await<bool> (done => RemoteBusinessService.UpdateClientName ("Иван", done)));
 			Assert.Equal (RemoteBusinessService.CheckPhoneResult.ERROR, Platform.Await<RemoteBusinessService.CheckPhoneResult> (done => RemoteBusinessService.CheckPhone ("+7 (916) 000-00-00", done)));
 			Assert.Equal (RemoteBusinessService.ConfirmRecoverySMSResult.ERROR, Platform.Await<RemoteBusinessService.ConfirmRecoverySMSResult> (done => RemoteBusinessService.ConfirmRecoverySMS ("1234", done)));
+
+			RemoteBusinessService.MAIN_LINK = server.Url + "/images";
+			Assert.False (RemoteBusinessService.ClientRegister (null, null));
+			Assert.False (Platform.Await<bool> (done => RemoteBusinessService.UpdateClientName ("Иван", done)));
+
+			RemoteBusinessService.MAIN_LINK = server.Url;
+			RemoteBusinessService.CLIENT_REGISTER_URL = RemoteBusinessService.CLIENT_GET_INFO_URL;
+			try {
+				Assert.False (RemoteBusinessService.ClientRegister (null, null));
+			} finally {
+				RemoteBusinessService.CLIENT_REGISTER_URL = "/action/client/registration.php";
+			}
 		}
 
 		[Fact]
@@ -131,8 +143,11 @@ namespace Evlelor.Tests
 			Platform.Eventually (() => ClientService.ClientNumber == number);
 			Platform.Eventually (() => ClientService.ClientName == "Иван Петров");
 
+			string phone = ClientService.ClientPhone;
 			ClientService.ClientId = 999;
 			Assert.False (Platform.Await<bool> (done => RemoteBusinessService.UpdateClientName ("Никто", done)));
+			Assert.False (Platform.Await<bool> (done => RemoteBusinessService.UpdateClientPhone ("+7 (916) 555-00-09", done)));
+			Assert.Equal (phone, ClientService.ClientPhone);
 		}
 
 		[Fact]

@@ -52,10 +52,24 @@ namespace Evlelor.Tests
 		}
 
 		[Fact]
+		public void ParameterizedWritesAndReadsOnOtherThreadsShareTheConnection ()
+		{
+			DBManager.Execute (VendorController.createTableQuery);
+			var writer = System.Threading.Tasks.Task.Run (() => {
+				for (int i = 0; i < 300; i++)
+					DBManager.Execute ("INSERT INTO vendor (idVendor, name) VALUES (@id, 'V')", new Dictionary<string, object> { { "@id", i } });
+			});
+			while (!writer.IsCompleted)
+				DBManager.GetOject ("SELECT count(*) FROM vendor", r => r.GetInt64 (0));
+			writer.Wait ();
+			Assert.Equal ("300", DBManager.GetScalar ("SELECT count(*) FROM vendor"));
+		}
+
+		[Fact]
 		public void MetaManagerAddsTablesAndColumnsOnceAndEmptiesDeletedColumns ()
 		{
 			DBMetaManager.AddColumn ("note", "idNote", "integer", true);
-			DBMetaManager.AddColumn ("note", "text", "text", false, false, "'нет'");
+			DBMetaManager.AddColumn ("note", "text", "text", false, false, "нет текста");
 			DBMetaManager.AddColumn ("note", "text", "text");
 			DBMetaManager.AddColumn ("note", "count", "int", false, false, "7");
 			Assert.True (DBMetaManager.IsTableExists ("note"));
@@ -67,7 +81,7 @@ namespace Evlelor.Tests
 			DBManager.Execute ("INSERT INTO note (text) VALUES ('первая')");
 			DBManager.Execute ("INSERT INTO note DEFAULT VALUES");
 			Assert.Equal (new[] { "1", "2" }, DBManager.GetStringList ("SELECT idNote FROM note ORDER BY idNote"));
-			Assert.Equal ("нет", DBManager.GetScalar ("SELECT text FROM note WHERE idNote = 2"));
+			Assert.Equal ("нет текста", DBManager.GetScalar ("SELECT text FROM note WHERE idNote = 2"));
 			Assert.Equal ("7", DBManager.GetScalar ("SELECT count FROM note WHERE idNote = 2"));
 
 			DBMetaManager.DeleteColumn ("note", "text");

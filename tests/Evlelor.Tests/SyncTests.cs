@@ -71,20 +71,42 @@ namespace Evlelor.Tests
 		}
 
 		[Fact]
+		public void AFeedThatCannotBeReadIsNotTakenAsAppliedAndComesAgainWhole ()
+		{
+			Assert.True (RemoteBusinessService.ClientRegister (null, null));
+			string feed = SyncParser.FILTERED_FEED_URL;
+			SyncParser.FILTERED_FEED_URL = server.Url + "/images/feed.png?db_version={0}&idClient={1}";
+			try {
+				Assert.ThrowsAny<System.Exception> (() => DataUpdateUtil.UpdateData ());
+			} finally {
+				SyncParser.FILTERED_FEED_URL = feed;
+			}
+			Assert.True (IPlatformUtility.Instance.GetDefaultBool ("DBUpdateInProcess"));
+			DataUpdateUtil.UpdateData ();
+			Assert.Equal ("3", Constants.GetStringConstant ("db_version"));
+			Assert.False (IPlatformUtility.Instance.GetDefaultBool ("DBUpdateInProcess"));
+		}
+
+		[Fact]
 		public void ParseJsonAppliesTheSchemaInsertsUpdatesAndDeletes ()
 		{
 			Apply (@"{""__meta"": {""insert"": [
 				{""table"": ""news"", ""column"": ""idNews"", ""type"": ""integer"", ""isKey"": ""1"", ""defaultValue"": """"},
 				{""table"": ""news"", ""column"": ""name"", ""type"": ""text"", ""isKey"": ""0"", ""defaultValue"": """"},
 				{""table"": ""news"", ""column"": ""body"", ""type"": ""text"", ""isKey"": ""0"", ""defaultValue"": """"}]},
-				""news"": {""insert"": [{""idNews"": ""1"", ""name"": ""Первая"", ""body"": ""Текст""}, {""idNews"": 2, ""name"": ""It's \""ours\"""", ""body"": null}]}}");
+				""news"": {""insert"": [{""idNews"": ""1"", ""name"": ""Первая"", ""body"": ""Текст\nс \\ чертой""}, {""idNews"": 2, ""name"": ""It's \""ours\"""", ""body"": null}]}}");
 			Assert.Equal (new[] { "Первая", "It's \"ours\"" }, DBManager.GetStringList ("SELECT name FROM news ORDER BY idNews"));
 			Assert.Equal ("0", DBManager.GetScalar ("SELECT count(body) FROM news WHERE idNews = 2"));
+			Assert.Equal ("Текст\nс \\ чертой", DBManager.GetScalar ("SELECT body FROM news WHERE idNews = 1"));
 
-			Apply (@"{""news"": {""update"": {""1"": {""name"": ""Новая"", ""body"": null}}, ""delete"": [{""idNews"": ""2""}]},
-				""__meta"": {""delete"": [{""column"": ""news.body""}]}}");
-			Assert.Equal (new[] { "Новая" }, DBManager.GetStringList ("SELECT name FROM news"));
-			Assert.Equal ("0", DBManager.GetScalar ("SELECT count(body) FROM news"));
+			Apply (@"{""news"": {""update"": {""1"": {""name"": ""Новая"", ""body"": null}, ""2"": {""body"": ""Путь C:\\меню""}}}}");
+			Assert.Equal ("0", DBManager.GetScalar ("SELECT count(body) FROM news WHERE idNews = 1"));
+			Assert.Equal ("Новая", DBManager.GetScalar ("SELECT name FROM news WHERE idNews = 1"));
+			Assert.Equal ("Путь C:\\меню", DBManager.GetScalar ("SELECT body FROM news WHERE idNews = 2"));
+
+			Apply (@"{""news"": {""delete"": [{""idNews"": ""2""}]}, ""__meta"": {""delete"": [{""column"": ""news.name""}]}}");
+			Assert.Equal ("1", DBManager.GetScalar ("SELECT idNews FROM news"));
+			Assert.Equal ("0", DBManager.GetScalar ("SELECT count(name) FROM news"));
 		}
 
 		[Fact]

@@ -9,7 +9,7 @@ namespace Evlelor.Core
 {
     public class RemoteBusinessService
     {
-        public static string MAIN_LINK = "http://mobile-api.example";
+        public static string MAIN_LINK = "https://mobile-api.example";
 
         public static string CLIENT_REGISTER_URL = "/action/client/registration.php";
         public static string CLIENT_UPDATE_URL = "/action/client/update.php";
@@ -44,8 +44,8 @@ namespace Evlelor.Core
                 arguments.Add("idAndroid", IPlatformUtility.Instance.DeviceId);
             }
 
-            arguments.Add("latitude", latitude.ToString());
-            arguments.Add("longitude", longitude.ToString());
+            arguments.Add("latitude", latitude.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            arguments.Add("longitude", longitude.ToString(System.Globalization.CultureInfo.InvariantCulture));
 
             onRegistratingClient = true;
 
@@ -82,6 +82,7 @@ namespace Evlelor.Core
                 }
                 catch (Exception ex)
                 {
+                    result = null;
                     throw ex;
                 }
                 finally
@@ -125,7 +126,7 @@ namespace Evlelor.Core
 
             DoStandartUpdateRequestAsync(nameValueCollection, MAIN_LINK + CLIENT_GET_INFO_URL, (result) =>
             {
-                if (result != null)
+                if (result != null && (string)result["status"] == "ok")
                 {
                     ClientService.ClientNumber = result["info"]["clientNumber"];
                     ClientService.ClientName = result["info"]["clientName"];
@@ -155,7 +156,7 @@ namespace Evlelor.Core
             
             DoStandartUpdateRequestAsync(nameValueCollection, MAIN_LINK + CLIENT_UPDATE_URL, (result) =>
             {
-                if (result != null)
+                if (result != null && (string)result["status"] == "ok")
                 {
                     ClientService.ClientName = name;
                 }
@@ -198,7 +199,7 @@ namespace Evlelor.Core
 
             DoStandartUpdateRequestAsync(nameValueCollection, MAIN_LINK + CLIENT_UPDATE_URL, (result) =>
             {
-                if (result != null)
+                if (result != null && (string)result["status"] == "ok")
                 {
                     ClientService.ClientPhone = phone;
                 }
@@ -657,7 +658,7 @@ namespace Evlelor.Core
 
             HttpUtil.PostAsync(url, nameValueCollection, (response) =>
             {
-                JsonObject result = new JsonObject();
+                JsonObject result = null;
 
                 try
                 {

@@ -486,9 +486,9 @@ namespace Evlelor.Core
         {
             var result = default(T);
 
-            SqliteConnection dbcon = GetConnection();
             lock (DBLocker)
             {
+                SqliteConnection dbcon = GetConnection();
                 using (SqliteCommand dbcmd = dbcon.CreateCommand())
                 {
                     try
@@ -527,9 +527,9 @@ namespace Evlelor.Core
         {
             List<T> list = new List<T>(0);
 
-            SqliteConnection dbcon = GetConnection();
             lock (DBLocker)
             {
+                SqliteConnection dbcon = GetConnection();
                 using (SqliteCommand dbcmd = dbcon.CreateCommand())
                 {
                     try
@@ -565,9 +565,9 @@ namespace Evlelor.Core
 
         public static void ProcessResult(string sql, ProcessResultDelegate readObject)
         {
-            SqliteConnection dbcon = GetConnection();
             lock (DBLocker)
             {
+                SqliteConnection dbcon = GetConnection();
                 using (SqliteCommand dbcmd = dbcon.CreateCommand())
                 {
                     try

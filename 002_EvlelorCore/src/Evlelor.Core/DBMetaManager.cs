@@ -27,11 +27,11 @@ namespace Evlelor.Core
         {
             string primaryKey = key ? "primary key" : string.Empty;
 
-            string autoinc = key && type == "integer" ? "autoincrement" : string.Empty;
+            string autoinc = autoIncrement && key && type == "integer" ? "autoincrement" : string.Empty;
 
             string def = string.Empty;
 
-            if (defaultValue != null && defaultValue.Length > 0 && type != "integer")
+            if (defaultValue != null && defaultValue.Length > 0 && type == "integer")
             {
                 def = "default " + defaultValue;
             }

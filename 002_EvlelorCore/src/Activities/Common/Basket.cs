@@ -28,7 +28,7 @@ namespace Evlelor.Core
             }
             else
             {
-                query += "idGood=" + goodVariant.Good.Id;
+                query += "idGood=" + goodVariant.Good.Id + " AND idGoodVariant<=0";
             }
             SqliteConnection conn = DBManager.GetConnection();
             using (SqliteCommand cmdSelect = conn.CreateCommand())

@@ -234,7 +234,7 @@ namespace Evlelor.Core
 				}
 
 				if (AfterClientFieldUpdate != null) {
-					AfterClientFieldUpdate (ClientFields.STATUS, value.ToString ());
+					AfterClientFieldUpdate (ClientFields.STATUS, clientStatus.ToString ());
 				}
 				if (!OnUpdateFromPreferences) {
 					Preferences.Save ();

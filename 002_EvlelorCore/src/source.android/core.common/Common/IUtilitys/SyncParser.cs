@@ -104,7 +104,7 @@ namespace Evlelor.Core
 					{
 						DbUpdateRunningNow = !DBManager.RecreateDB(false);
 						DbUpdateRunningWas = DbUpdateRunningNow; 
-						Import();
+						Import(idClient);
 					}
 					catch (Exception)
 					{
@@ -177,6 +177,8 @@ namespace Evlelor.Core
 			catch (Exception ex)
 			{
 				Console.WriteLine(ex.ToString());
+				DbUpdateRunningNow = false;
+				throw;
 			}
 		}
 		
@@ -204,7 +206,7 @@ namespace Evlelor.Core
 										var obj = (JsonObject)v;
 										foreach (var attribute in obj)
 										{
-											string[] tbl_col = attribute.Value.ToString().Split(new char[]{'.'});
+											string[] tbl_col = ((string) attribute.Value).Split(new char[]{'.'});
 											Console.WriteLine("delete column " + (string) attribute.Value);
 											DBMetaManager.DeleteColumn(tbl_col[0],tbl_col[1]);
 										}
@@ -285,7 +287,7 @@ namespace Evlelor.Core
 												
 												val = val.Replace("\\\"","\""); // json unescape quotes
 												if (val.StartsWith("\""))
-													val = "'" + val.Substring(1,val.Length-2).Trim() + "'";
+													val = "'" + ((string) attribute.Value).Replace("'", "''").Trim() + "'";
 												
 												
 												
@@ -375,7 +377,7 @@ namespace Evlelor.Core
 												val = attribute.Value.ToString().Replace("'", "''");
 												val = val.Replace("\\\"","\""); // json unescape quotes
 												if (val.StartsWith("\""))
-													val = val.Substring(1,val.Length-2).Trim();
+													val = ((string) attribute.Value).Replace("'", "''").Trim();
 												
 												commandValues += "'" + val + "'";
 											}
