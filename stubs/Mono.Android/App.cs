@@ -242,7 +242,15 @@ namespace Android.App
 
 		public void Hide () { Dismiss (); }
 
-		public void Cancel () { Dismiss (); }
+		public event EventHandler CancelEvent;
+
+		/// <summary>Back key or a touch outside: the cancel handlers run, then the dialog closes.</summary>
+		public void Cancel ()
+		{
+			if (CancelEvent != null)
+				CancelEvent (this, EventArgs.Empty);
+			Dismiss ();
+		}
 
 		/// <summary>Presses a button: its handler runs, then the dialog closes.</summary>
 		public void PressButton (string text)

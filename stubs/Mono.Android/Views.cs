@@ -19,6 +19,13 @@ namespace Android.Views
 
 	public enum Keycode { Back = 4, Menu = 82 }
 
+	public enum MotionEventActions { Down = 0, Up = 1 }
+
+	public class MotionEvent : Java.Lang.Object
+	{
+		public MotionEventActions Action { get; internal set; }
+	}
+
 	public enum KeyEventActions { Down = 0 }
 
 	public class KeyEvent : Java.Lang.Object
@@ -89,17 +96,19 @@ namespace Android.Views
 			return true;
 		}
 
-		/// <summary>Delivers a touch to the touch handlers; false when there are none.</summary>
+		/// <summary>Delivers a touch, its press and its release, to the touch handlers; false when there are none.</summary>
 		public bool DispatchTouch ()
 		{
 			if (Touch == null)
 				return false;
-			Touch (this, new TouchEventArgs ());
+			Touch (this, new TouchEventArgs { Event = new MotionEvent { Action = MotionEventActions.Down } });
+			Touch (this, new TouchEventArgs { Event = new MotionEvent { Action = MotionEventActions.Up } });
 			return true;
 		}
 
 		public class TouchEventArgs : EventArgs
 		{
+			public MotionEvent Event { get; internal set; }
 		}
 
 		public T FindViewById<T> (int id) where T : View

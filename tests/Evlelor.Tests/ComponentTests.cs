@@ -97,6 +97,7 @@ namespace Evlelor.Tests
 			Assert.Equal (path, DownloadService.DownloadPDFDocument (server.Url + "/images/menu one.pdf"));
 			Assert.Equal (1, server.Requests ("image menu%20one.pdf"));
 			Assert.Equal (string.Empty, DownloadService.DownloadPDFDocument (null));
+			Assert.Equal (string.Empty, DownloadService.DownloadPDFDocument (server.Url + "/missing/menu.pdf"));
 		}
 
 		[Fact]
@@ -159,7 +160,7 @@ namespace Evlelor.Tests
 		}
 
 		[Fact]
-		public void DialogButtonsRunTheirActionsAndFreeTheModalLock ()
+		public void DialogButtonsRunTheirActionsAndFreeTheModalLockAsACancelDoes ()
 		{
 			string pressed = null;
 			AndroidHost.Invoke (() => CustomDialog.ShowDialog (Application.Context, "Выход", "Выйти?", true, () => pressed = "ok", () => pressed = "cancel", "Да", "Нет"));
@@ -175,6 +176,12 @@ namespace Evlelor.Tests
 			AndroidHost.Invoke (() => dialog.PressButton ("OK"));
 			Assert.Equal ("alert", pressed);
 			Assert.False (Synchronizer.ModalDialogsLock.IsWriteLockHeld);
+			AndroidHost.Invoke (() => Assert.False (Synchronizer.ModalDialogsLock.IsWriteLockHeld));
+
+			AndroidHost.Invoke (() => CustomDialog.ShowDialog (Application.Context, "Выход", "Выйти?", true, null, null));
+			AndroidHost.Invoke (() => AndroidHost.Dialogs.Last ().Cancel ());
+			AndroidHost.Invoke (() => CustomDialog.ShowAlrert (Application.Context, "Готово", "Сохранено"));
+			AndroidHost.Invoke (() => AndroidHost.Dialogs.Last ().Cancel ());
 			AndroidHost.Invoke (() => Assert.False (Synchronizer.ModalDialogsLock.IsWriteLockHeld));
 		}
 	}

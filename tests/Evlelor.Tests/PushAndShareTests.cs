@@ -28,6 +28,9 @@ namespace Evlelor.Tests
 				Assert.Contains ("* post POST https://api.vk.com/method/wall.post as Иван: message=Новое меню&attachments=http://evlelor.example/app", posted);
 				Assert.Contains ("[dialog] Спасибо!", posted);
 				device.Do ("dialog OK");
+				device.Do ("tap shareVkBtn");
+				device.Do ("dialog Поделиться");
+				device.Do ("back");
 
 				device.Do ("key menu");
 				device.Do ("tap menu_button_share");
@@ -38,6 +41,11 @@ namespace Evlelor.Tests
 				device.Do ("wait 1100");
 				device.Do ("tap facebookShareButton");
 				Assert.Contains ("* post POST https://graph.facebook.com/me/feed as Анна: message=Я пользуюсь картой гостя Evlelor!", device.Do ("signin Анна"));
+				device.Do ("wait 1100");
+				device.Do ("tap VKShareButton");
+				device.Do ("back");
+				device.Do ("wait 1100");
+				Assert.Contains ("[dialog] Спасибо!", device.Do ("tap VKShareButton"));
 			}
 			Platform.Eventually (() => server.Server.Records.Contains ("share client=1 network=Facebook objectType=Application objectId="));
 			Assert.Contains ("share client=1 network=VK objectType=News objectId=2", server.Server.Records);

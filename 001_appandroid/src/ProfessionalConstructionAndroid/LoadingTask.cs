@@ -63,7 +63,7 @@ namespace Evlelor.App
 		{
 			base.OnPostExecute (result);
 			postExecuteHandler.Invoke ();
-			_progressDialog.Hide ();
+			_progressDialog.Dismiss ();
 		}
 	}
 

@@ -76,7 +76,7 @@ namespace Evlelor.App
 			base.OnPostExecute (result);
 			EventsHandler.OnDataUpdateStarted -= ShowDialog;
 			if (_progressDialog != null && _progressDialog.IsShowing) {
-				_progressDialog.Hide ();
+				_progressDialog.Dismiss ();
 				showDialog = false;
 			}
 			postExecuteHandler.Invoke ();

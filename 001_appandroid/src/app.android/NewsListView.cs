@@ -139,7 +139,7 @@ namespace Evlelor.App
 
 			promotionsDetails.Touch += ((object sender, TouchEventArgs e) => {
 
-				if(isShowingFullDetails) return;
+				if(isShowingFullDetails || e.Event.Action != MotionEventActions.Down) return;
 				isShowingFullDetails = true;
 
 				int dy = isShowedFullDetails ? 300 : -300;
@@ -275,7 +275,7 @@ namespace Evlelor.App
 
 			ModalDialogsLock.TryEnterWriteLock(-1);
 
-			alert.Show ();
+			alert.Show ().CancelEvent += (s, e) => { if (ModalDialogsLock.IsWriteLockHeld) ModalDialogsLock.ExitWriteLock(); };
 		}
 	}
 }

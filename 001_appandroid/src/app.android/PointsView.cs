@@ -63,6 +63,10 @@ namespace Evlelor.App
 				parent.BackToPreviousView();
 			});
 
+			exitBtn.Click += ((object sender, EventArgs e) => {
+				((MainActivity)Context).BackToPreviousView();
+			});
+
 			AddView(view);
 		}
 

@@ -105,7 +105,11 @@ namespace Evlelor.App
 			phoneBtn.Click += ((a, e) => {
 				if(shop.Phone != null && shop.Phone.Trim() != String.Empty) {
 					var intent = new Intent(Intent.ActionCall, Android.Net.Uri.Parse("tel:" + shop.Phone));
-					Context.StartActivity(intent);
+					try {
+						Context.StartActivity(intent);
+					}catch(Exception) {
+						System.Console.WriteLine("Not found a phone app");
+					}
 				}
 			});
 			

@@ -16,6 +16,7 @@ namespace Evlelor.App
 	class ShopListAdapter : CustomAdapter<Shop> {
 
 		private Dictionary<View, EventHandler> openEventsDict = new Dictionary<View, EventHandler>();
+		private Dictionary<View, EventHandler<LocationUpdatedEvent>> locationEventsDict = new Dictionary<View, EventHandler<LocationUpdatedEvent>>();
 
 		public ShopListAdapter(Context context) : base(context, Resource.Layout.ShopList)
 		{
@@ -32,7 +33,8 @@ namespace Evlelor.App
 
 			RelativeLayout shopBg = view.FindViewById<RelativeLayout>(Resource.Id.shopBg);
 
-			EventsHandler.OnLocationUpdated += delegate (object a, LocationUpdatedEvent e) {
+			if(this.locationEventsDict.ContainsKey(view)) EventsHandler.OnLocationUpdated -= this.locationEventsDict[view];
+			this.locationEventsDict [view] = delegate (object a, LocationUpdatedEvent e) {
 
 				Double distance = PlatformUtility.getLocationDistance(new Location("") { Latitude = shop.LocationLatitude, Longitude = shop.LocationLongitude }, MainActivity.currentLocation);
 				if(distance >= 99000) {
@@ -44,6 +46,7 @@ namespace Evlelor.App
 
 				shopBg.Visibility = (shopDistance.Text == string.Empty) ? ViewStates.Gone : ViewStates.Visible;
 			};
+			EventsHandler.OnLocationUpdated += this.locationEventsDict [view];
 
 			shopBg.Visibility = (shopDistance.Text == string.Empty) ? ViewStates.Gone : ViewStates.Visible;
 

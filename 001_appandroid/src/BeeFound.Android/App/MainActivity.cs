@@ -438,7 +438,7 @@ namespace Evlelor.App
 						new System.Threading.Thread(new System.Threading.ThreadStart(RegisterClient)).Start();
 					});
 					Evlelor.Core.Synchronizer.ModalDialogsLock.TryEnterWriteLock(-1);
-					alert.Show();
+					alert.Show().CancelEvent += (s, e) => { if (Evlelor.Core.Synchronizer.ModalDialogsLock.IsWriteLockHeld) Evlelor.Core.Synchronizer.ModalDialogsLock.ExitWriteLock(); };
 				});
 
 				ClientService.GetClientInfoFromServer();

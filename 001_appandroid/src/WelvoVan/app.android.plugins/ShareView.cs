@@ -133,7 +133,7 @@ namespace Evlelor.App
 						Core.Synchronizer.ModalDialogsLock.ExitWriteLock();
 				});
 			Core.Synchronizer.ModalDialogsLock.TryEnterWriteLock(-1);
-			alert.Show();
+			alert.Show().CancelEvent += (s, e) => { if(Core.Synchronizer.ModalDialogsLock.IsWriteLockHeld) Core.Synchronizer.ModalDialogsLock.ExitWriteLock(); };
 		}
 		
 		protected void SetupFacebook()

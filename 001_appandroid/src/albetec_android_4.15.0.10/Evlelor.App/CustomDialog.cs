@@ -34,7 +34,7 @@ namespace Evlelor.App {
 				});
 			}
 			Core.Synchronizer.ModalDialogsLock.TryEnterWriteLock (-1);
-			alert.Show ();
+			alert.Show ().CancelEvent += (s, e1) => { if (Evlelor.Core.Synchronizer.ModalDialogsLock.IsWriteLockHeld) Evlelor.Core.Synchronizer.ModalDialogsLock.ExitWriteLock (); };
          }
 
          //This method will display a Alert Message on the screen with just OK button
@@ -52,7 +52,7 @@ namespace Evlelor.App {
 				okAction.Invoke ();
 			}});
          Core.Synchronizer.ModalDialogsLock.TryEnterWriteLock(-1);
-         alert.Show();
+         alert.Show().CancelEvent += (s, e) => { if (Evlelor.Core.Synchronizer.ModalDialogsLock.IsWriteLockHeld) Evlelor.Core.Synchronizer.ModalDialogsLock.ExitWriteLock (); };
         }
     }
 }

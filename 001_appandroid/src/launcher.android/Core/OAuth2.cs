@@ -147,7 +147,13 @@ namespace Evlelor.Core.Android
 					if(first)
 					{
 						account = null;
-						doPost(postParams, false);
+						Login(currentContext, delegate(bool isAuthenticated)
+						{
+							if(isAuthenticated)
+							{
+								doPost(postParams, false);
+							}
+						});
 					}
 				}
 				else 

@@ -103,7 +103,7 @@ namespace Evlelor.Core.PlatformUtilities
 
 			//decode with inSampleSize
 			BitmapFactory.Options o2 = new BitmapFactory.Options ();
-			o1.InPreferredConfig = Bitmap.Config.Argb8888;
+			o2.InPreferredConfig = Bitmap.Config.Argb8888;
 			o2.InSampleSize = scale;
 			bitmap = BitmapFactory.DecodeByteArray (picture, 0, picture.Length, o2);
 
@@ -130,7 +130,7 @@ namespace Evlelor.Core.PlatformUtilities
 
 				//decode with inSampleSize
 			BitmapFactory.Options o2 = new BitmapFactory.Options ();
-			o1.InPreferredConfig = Bitmap.Config.Argb8888;
+			o2.InPreferredConfig = Bitmap.Config.Argb8888;
 			o2.InSampleSize = scale;
 			bitmap = BitmapFactory.DecodeStream (str, new Rect (0, 0, maxLength, maxLength), o2);
 

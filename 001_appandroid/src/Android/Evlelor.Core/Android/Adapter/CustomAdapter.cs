@@ -24,8 +24,7 @@ namespace Evlelor.Core
 
 		public void SetObjectList(System.Collections.Generic.List<T> goodList)
 		{
-			objectList = goodList;
-			(context as Activity).RunOnUiThread(() => this.NotifyDataSetChanged ());
+			(context as Activity).RunOnUiThread(() => { objectList = goodList; this.NotifyDataSetChanged (); });
 		}
 		
 		public override long GetItemId (int position)

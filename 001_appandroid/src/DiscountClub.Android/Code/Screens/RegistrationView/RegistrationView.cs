@@ -668,7 +668,7 @@ namespace Evlelor.App
 
 		public void HideLoadingView ()
 		{
-			loadingView.Hide ();
+			loadingView.Dismiss ();
 		}
 
 		public bool AfterFinishRegistrationEvent ()

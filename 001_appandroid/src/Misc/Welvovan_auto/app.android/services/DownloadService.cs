@@ -14,7 +14,7 @@ namespace Evlelor.App
 			
 			documentURL = Uri.EscapeUriString(documentURL.Replace("%20", " "));
 				
-			string localDocumentFilename = ((Path.GetFileName(documentURL)).GetHashCode()) + ".pdf";
+			string localDocumentFilename = (documentURL.GetHashCode()) + ".pdf";
 			
 			string documentsPath = System.Environment.GetFolderPath (System.Environment.SpecialFolder.Personal);
 			Directory.CreateDirectory(Path.Combine(documentsPath, "pdf"));
@@ -49,6 +49,8 @@ namespace Evlelor.App
 			catch(Exception e) 
 			{
 				Console.WriteLine(e);
+				File.Delete(localDocumentPath);
+				return string.Empty;
 			}
 			
 			return localDocumentPath;

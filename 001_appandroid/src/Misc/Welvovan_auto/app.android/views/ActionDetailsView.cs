@@ -83,7 +83,7 @@ namespace Evlelor.App
 			ScreenSizeUtility.UpdateRelativePosition(actionDetails);
 			
 			actionDetails.Touch += delegate(object sender, TouchEventArgs e) {
-				if (isShowingFullDetails)
+				if (isShowingFullDetails || e.Event.Action != MotionEventActions.Down)
 					return;
 				
 				isShowingFullDetails = true;
