@@ -119,8 +119,8 @@ namespace Evlelor.App
 			Button shareFbBtn = view.FindViewById<Button> (Resource.Id.shareFbBtn);
 			ScreenSizeUtility.UpdateRelativePosition (shareFbBtn);
 
-			RelativeLayout promotionsDetails = view.FindViewById<RelativeLayout>(Resource.Id.newsDetails);
-			ScreenSizeUtility.UpdateRelativePosition (promotionsDetails);
+			RelativeLayout newsDetails = view.FindViewById<RelativeLayout>(Resource.Id.newsDetails);
+			ScreenSizeUtility.UpdateRelativePosition (newsDetails);
 
 			newsDate.Text = news.Date.ToString (Configuration.DateFormat);
 			newsDay.Text = news.Date.ToString (Configuration.DayFormat);
@@ -137,7 +137,7 @@ namespace Evlelor.App
 				ShareInSocNet("Facebook");
 			});
 
-			promotionsDetails.Touch += ((object sender, TouchEventArgs e) => {
+			newsDetails.Touch += ((object sender, TouchEventArgs e) => {
 
 				if(isShowingFullDetails || e.Event.Action != MotionEventActions.Down) return;
 				isShowingFullDetails = true;
@@ -150,11 +150,11 @@ namespace Evlelor.App
 				anim.AnimationStart += ((sender1, e1) => {});
 				anim.AnimationEnd += ((sender2, e2) => {
 
-					promotionsDetails.ClearAnimation();
+					newsDetails.ClearAnimation();
 
-					var layoutParams = (RelativeLayout.LayoutParams)promotionsDetails.LayoutParameters;
+					var layoutParams = (RelativeLayout.LayoutParams)newsDetails.LayoutParameters;
 					layoutParams.BottomMargin = isShowedFullDetails ? ScreenSizeUtility.Get(-300, ScreenSizeUtility.Orientatation.WIDTH) : 0;
-					promotionsDetails.LayoutParameters = layoutParams;
+					newsDetails.LayoutParameters = layoutParams;
 
 					newsText.Text = isShowedFullDetails ? news.Subject : news.Body;
 
@@ -163,7 +163,7 @@ namespace Evlelor.App
 					isShowingFullDetails = false;
 				});
 
-				promotionsDetails.StartAnimation(anim);
+				newsDetails.StartAnimation(anim);
 
 			});
 
@@ -189,7 +189,7 @@ namespace Evlelor.App
 			string appLink = Core.Constants.GetStringConstant("share_link");
 
 			AlertDialog.Builder alert = new AlertDialog.Builder (Context);
-			AlertDialog shareВialog = null;
+			AlertDialog shareDialog = null;
 
 			LayoutInflater li = LayoutInflater.From(Context);
 			View promptsView = li.Inflate (Resource.Layout.ShareDialog, null);
@@ -226,11 +226,11 @@ namespace Evlelor.App
 						});
 					}
 
-					shareВialog.Cancel ();
+					shareDialog.Cancel ();
 				});
 
 				alert.SetNegativeButton ("Отмена", (object sender, DialogClickEventArgs e) => {
-					shareВialog.Cancel ();
+					shareDialog.Cancel ();
 				});
 			}else {
 				alert.SetTitle ("Поделиться в " + socNet);
@@ -251,16 +251,16 @@ namespace Evlelor.App
 					}
 
 
-					shareВialog.Cancel ();
+					shareDialog.Cancel ();
 				});
 
 				alert.SetNegativeButton ("Отмена", (object sender, DialogClickEventArgs e) => {
-					shareВialog.Cancel ();
+					shareDialog.Cancel ();
 				});
 			}
 
-			shareВialog = alert.Create ();
-			shareВialog.Show ();
+			shareDialog = alert.Create ();
+			shareDialog.Show ();
 		}
 
 		private void okAlert(string socNetName) {
