@@ -629,7 +629,7 @@ namespace Evlelor.App
 		{
 			if (notificationExtras != null)
 			{
-				EvlelorIntentetService.HandleAdditionalDataFromStart (notificationExtras);
+				EvlelorIntentService.HandleAdditionalDataFromStart (notificationExtras);
 				notificationExtras = null;
 			}
 		}

@@ -124,7 +124,7 @@ namespace Evlelor.Tests
 			using (Device device = server.Started ()) {
 				string boot = device.Do ("boot");
 				Assert.Contains ("* broadcast android.intent.action.BOOT_COMPLETED to GCMBootReceiver", boot);
-				Assert.Contains ("* service EvlelorIntentetService: android.intent.action.BOOT_COMPLETED", boot);
+				Assert.Contains ("* service EvlelorIntentService: android.intent.action.BOOT_COMPLETED", boot);
 			}
 		}
 	}

@@ -18,7 +18,7 @@ namespace Evlelor.Core.Android.GCM
 		public override void OnReceive (Context context, Intent intent)
 		{
 			if (intent.Action == "android.intent.action.BOOT_COMPLETED") {
-				EvlelorIntentetService.RunIntentInService (context, intent);
+				EvlelorIntentService.RunIntentInService (context, intent);
 			}
 			SetResult (Result.Ok, null, null);
 		}

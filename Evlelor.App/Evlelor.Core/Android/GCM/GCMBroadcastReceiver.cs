@@ -19,7 +19,7 @@ namespace Evlelor.Core.Android.GCM
 
 		public override void OnReceive (Context context, Intent intent)
 		{
-			EvlelorIntentetService.RunIntentInService (context, intent);
+			EvlelorIntentService.RunIntentInService (context, intent);
 			SetResult (Result.Ok, null, null);
 		}
 	}

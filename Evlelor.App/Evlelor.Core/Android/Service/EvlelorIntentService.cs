@@ -16,7 +16,7 @@ using System.Collections.Specialized;
 namespace Evlelor.Core.Android.Service
 {
 	[Service]
-	public class EvlelorIntentetService : IntentService
+	public class EvlelorIntentService : IntentService
 	{
 		private static object LOCK = new object();
 
@@ -24,7 +24,7 @@ namespace Evlelor.Core.Android.Service
 
 		private static PowerManager.WakeLock sWakeLock;
 
-		public EvlelorIntentetService () {}
+		public EvlelorIntentService () {}
 
 		public static event EventHandler<NotificationEventArgs> OnNotification;
 
@@ -38,7 +38,7 @@ namespace Evlelor.Core.Android.Service
 				}
 			}
 			sWakeLock.Acquire ();			
-			intent.SetClass(context, typeof(EvlelorIntentetService));
+			intent.SetClass(context, typeof(EvlelorIntentService));
 			context.StartService(intent);
 		}
 
