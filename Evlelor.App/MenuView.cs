@@ -129,7 +129,7 @@ namespace Evlelor.App
 			};
 
 			TextView clientStatusTextView = view.FindViewById<TextView>(Resource.Id.RightPannelTextView1);
-			ScreenSizeUtility.UpdateRelativePositionForLinearLayout(clientStatusTextView, ScreenSizeUtility.Orientatation.HEIGHT);
+			ScreenSizeUtility.UpdateRelativePositionForLinearLayout(clientStatusTextView, ScreenSizeUtility.Orientation.HEIGHT);
 			clientStatusTextView.Click += delegate(object sender, EventArgs e) {
 				GoTo(CardView.Instance);
 			};
@@ -159,13 +159,13 @@ namespace Evlelor.App
 			};
 
 			clientBalance = view.FindViewById<TextView> (Resource.Id.MenuTextViewRow21);
-			ScreenSizeUtility.UpdateRelativePositionForLinearLayout(clientBalance, ScreenSizeUtility.Orientatation.HEIGHT);
+			ScreenSizeUtility.UpdateRelativePositionForLinearLayout(clientBalance, ScreenSizeUtility.Orientation.HEIGHT);
 
 			clientName = view.FindViewById<TextView> (Resource.Id.MenuTextViewRow11);
-			ScreenSizeUtility.UpdateRelativePositionForLinearLayout(clientName, ScreenSizeUtility.Orientatation.HEIGHT);
+			ScreenSizeUtility.UpdateRelativePositionForLinearLayout(clientName, ScreenSizeUtility.Orientation.HEIGHT);
 
 			LinearLayout topLayout = view.FindViewById<LinearLayout> (Resource.Id.menu_top_layout);
-			ScreenSizeUtility.UpdateRelativePositionForLinearLayout(topLayout, ScreenSizeUtility.Orientatation.HEIGHT);
+			ScreenSizeUtility.UpdateRelativePositionForLinearLayout(topLayout, ScreenSizeUtility.Orientation.HEIGHT);
 			topLayout.Touch += delegate(object sender, View.TouchEventArgs e) {
 				Console.WriteLine("topLayout.Touch");
 			};
@@ -176,18 +176,18 @@ namespace Evlelor.App
 			};
 
 
-			ScreenSizeUtility.UpdateRelativePositionForLinearLayout(view.FindViewById<Button> (Resource.Id.menu_button_client_discount), ScreenSizeUtility.Orientatation.HEIGHT);
-			ScreenSizeUtility.UpdateRelativePositionForLinearLayout(view.FindViewById<Button> (Resource.Id.menu_button_client_discount_event), ScreenSizeUtility.Orientatation.HEIGHT);
+			ScreenSizeUtility.UpdateRelativePositionForLinearLayout(view.FindViewById<Button> (Resource.Id.menu_button_client_discount), ScreenSizeUtility.Orientation.HEIGHT);
+			ScreenSizeUtility.UpdateRelativePositionForLinearLayout(view.FindViewById<Button> (Resource.Id.menu_button_client_discount_event), ScreenSizeUtility.Orientation.HEIGHT);
 
-			ScreenSizeUtility.UpdateRelativePositionForLinearLayout(view.FindViewById<Button> (Resource.Id.menu_button_actions), ScreenSizeUtility.Orientatation.HEIGHT);
-			ScreenSizeUtility.UpdateRelativePositionForLinearLayout(view.FindViewById<Button> (Resource.Id.menu_button_presents), ScreenSizeUtility.Orientatation.HEIGHT);
-			ScreenSizeUtility.UpdateRelativePositionForLinearLayout(view.FindViewById<Button> (Resource.Id.menu_button_news), ScreenSizeUtility.Orientatation.HEIGHT);
-			ScreenSizeUtility.UpdateRelativePositionForLinearLayout(view.FindViewById<Button> (Resource.Id.menu_button_share), ScreenSizeUtility.Orientatation.HEIGHT);
+			ScreenSizeUtility.UpdateRelativePositionForLinearLayout(view.FindViewById<Button> (Resource.Id.menu_button_actions), ScreenSizeUtility.Orientation.HEIGHT);
+			ScreenSizeUtility.UpdateRelativePositionForLinearLayout(view.FindViewById<Button> (Resource.Id.menu_button_presents), ScreenSizeUtility.Orientation.HEIGHT);
+			ScreenSizeUtility.UpdateRelativePositionForLinearLayout(view.FindViewById<Button> (Resource.Id.menu_button_news), ScreenSizeUtility.Orientation.HEIGHT);
+			ScreenSizeUtility.UpdateRelativePositionForLinearLayout(view.FindViewById<Button> (Resource.Id.menu_button_share), ScreenSizeUtility.Orientation.HEIGHT);
 
-			ScreenSizeUtility.UpdateRelativePositionForLinearLayout(view.FindViewById<Button> (Resource.Id.menu_button_row1), ScreenSizeUtility.Orientatation.HEIGHT);
-			ScreenSizeUtility.UpdateRelativePositionForLinearLayout(view.FindViewById<Button> (Resource.Id.menu_button_row2), ScreenSizeUtility.Orientatation.HEIGHT);
-			ScreenSizeUtility.UpdateRelativePositionForLinearLayout(view.FindViewById<Button> (Resource.Id.menu_button_row3), ScreenSizeUtility.Orientatation.HEIGHT);
-			ScreenSizeUtility.UpdateRelativePositionForLinearLayout(view.FindViewById<Button> (Resource.Id.menu_button_hide), ScreenSizeUtility.Orientatation.HEIGHT);
+			ScreenSizeUtility.UpdateRelativePositionForLinearLayout(view.FindViewById<Button> (Resource.Id.menu_button_row1), ScreenSizeUtility.Orientation.HEIGHT);
+			ScreenSizeUtility.UpdateRelativePositionForLinearLayout(view.FindViewById<Button> (Resource.Id.menu_button_row2), ScreenSizeUtility.Orientation.HEIGHT);
+			ScreenSizeUtility.UpdateRelativePositionForLinearLayout(view.FindViewById<Button> (Resource.Id.menu_button_row3), ScreenSizeUtility.Orientation.HEIGHT);
+			ScreenSizeUtility.UpdateRelativePositionForLinearLayout(view.FindViewById<Button> (Resource.Id.menu_button_hide), ScreenSizeUtility.Orientation.HEIGHT);
 			ScreenSizeUtility.UpdateRelativePosition(view.FindViewById<Button> (Resource.Id.menu_button_info));
 
 			SetClientName(Core.ClientService.ClientName);
@@ -243,7 +243,7 @@ namespace Evlelor.App
 			if(isOpened == false) {
 				buttonShowHide.Enabled = false;
 				TranslateAnimation showAnimation;
-				showAnimation = new TranslateAnimation(0, ScreenSizeUtility.Get(menuHiddenWidth, ScreenSizeUtility.Orientatation.WIDTH), 0, 0);
+				showAnimation = new TranslateAnimation(0, ScreenSizeUtility.Get(menuHiddenWidth, ScreenSizeUtility.Orientation.WIDTH), 0, 0);
 
 				showAnimation.Interpolator = new AccelerateInterpolator(0.8f);
 				showAnimation.Duration = 400;
@@ -270,7 +270,7 @@ namespace Evlelor.App
 			if(isOpened == true) {
 				buttonShowHide.Enabled = false;
 				TranslateAnimation hideAnimation;
-				hideAnimation = new TranslateAnimation(0, -ScreenSizeUtility.Get(menuHiddenWidth, ScreenSizeUtility.Orientatation.WIDTH), 0, 0);
+				hideAnimation = new TranslateAnimation(0, -ScreenSizeUtility.Get(menuHiddenWidth, ScreenSizeUtility.Orientation.WIDTH), 0, 0);
 
 				hideAnimation.Interpolator = new AccelerateInterpolator(0.8f);
 				hideAnimation.Duration = 400;
@@ -282,7 +282,7 @@ namespace Evlelor.App
 				hideAnimation.AnimationEnd += delegate(object sender, Animation.AnimationEndEventArgs e) {
 					this.ClearAnimation();
 					RelativeLayout.LayoutParams layout = (RelativeLayout.LayoutParams)this.LayoutParameters;
-					layout.LeftMargin = -ScreenSizeUtility.Get(menuHiddenWidth, ScreenSizeUtility.Orientatation.WIDTH);
+					layout.LeftMargin = -ScreenSizeUtility.Get(menuHiddenWidth, ScreenSizeUtility.Orientation.WIDTH);
 					this.LayoutParameters = layout;
 					buttonShowHide.Enabled = true;
 					isOpening = false;

@@ -144,7 +144,7 @@ namespace Evlelor.App
 
 				int dy = isShowedFullDetails ? 300 : -300;
 
-				TranslateAnimation anim = new TranslateAnimation(0f, 0f, 0f, ScreenSizeUtility.Get(dy, ScreenSizeUtility.Orientatation.WIDTH));
+				TranslateAnimation anim = new TranslateAnimation(0f, 0f, 0f, ScreenSizeUtility.Get(dy, ScreenSizeUtility.Orientation.WIDTH));
 				anim.Duration = 200;
 				anim.Interpolator = new AccelerateInterpolator(0.8f);
 				anim.AnimationStart += ((sender1, e1) => {});
@@ -153,7 +153,7 @@ namespace Evlelor.App
 					newsDetails.ClearAnimation();
 
 					var layoutParams = (RelativeLayout.LayoutParams)newsDetails.LayoutParameters;
-					layoutParams.BottomMargin = isShowedFullDetails ? ScreenSizeUtility.Get(-300, ScreenSizeUtility.Orientatation.WIDTH) : 0;
+					layoutParams.BottomMargin = isShowedFullDetails ? ScreenSizeUtility.Get(-300, ScreenSizeUtility.Orientation.WIDTH) : 0;
 					newsDetails.LayoutParameters = layoutParams;
 
 					newsText.Text = isShowedFullDetails ? news.Subject : news.Body;

@@ -46,7 +46,7 @@ namespace Evlelor.App
 			ScreenSizeUtility.UpdateRelativePosition (headerLayout);
 
 			TextView MainText = view.FindViewById<TextView> (Resource.Id.MainText);
-			ScreenSizeUtility.UpdateRelativePosition (MainText, 1f, ScreenSizeUtility.Orientatation.HEIGHT);
+			ScreenSizeUtility.UpdateRelativePosition (MainText, 1f, ScreenSizeUtility.Orientation.HEIGHT);
 
 			TextView MainSubtext = view.FindViewById<TextView> (Resource.Id.MainSubtext);
 			ScreenSizeUtility.UpdateRelativePosition (MainSubtext);

@@ -36,8 +36,8 @@ namespace Evlelor.App
 
 			if(!openEventsDict.ContainsKey(view)) {
 				RelativeLayout mainLayout = view.FindViewById<RelativeLayout>(Resource.Id.menu_main_layout);
-				mainLayout.LayoutParameters.Width = ScreenSizeUtility.Get(mainLayout.LayoutParameters.Width, 1, ScreenSizeUtility.Orientatation.WIDTH);
-				mainLayout.LayoutParameters.Height = ScreenSizeUtility.Get(mainLayout.LayoutParameters.Height, 1, ScreenSizeUtility.Orientatation.WIDTH);
+				mainLayout.LayoutParameters.Width = ScreenSizeUtility.Get(mainLayout.LayoutParameters.Width, 1, ScreenSizeUtility.Orientation.WIDTH);
+				mainLayout.LayoutParameters.Height = ScreenSizeUtility.Get(mainLayout.LayoutParameters.Height, 1, ScreenSizeUtility.Orientation.WIDTH);
 				
 				ScreenSizeUtility.UpdateRelativePosition(bgImageView);
 				ScreenSizeUtility.UpdateRelativePosition(pricePanel);
@@ -54,7 +54,7 @@ namespace Evlelor.App
 			if(bgImageView.ImageURL != present.picture_list_url) {
 				bgImageView.RemoveImageFromParent();
 				bgImageView.ImageURL = present.picture_list_url;
-				bgImageView.Radius = ScreenSizeUtility.Get(15, ScreenSizeUtility.Orientatation.WIDTH);
+				bgImageView.Radius = ScreenSizeUtility.Get(15, ScreenSizeUtility.Orientation.WIDTH);
 			}
 
 			openEventsDict[view] = null;

@@ -531,7 +531,7 @@ namespace Evlelor.App
 				(senderButton as Button).Enabled = false;
 			}
 			var animator = ObjectAnimator.OfInt (this, "RegistrationFormPosition", new int[]{ -(int)registrationSequence.CurrentBlock *
-				ScreenSizeUtility.Get (640, ScreenSizeUtility.Orientatation.WIDTH)
+				ScreenSizeUtility.Get (640, ScreenSizeUtility.Orientation.WIDTH)
 			});
 			animator.SetInterpolator (new AccelerateInterpolator (0.8f));
 			animator.SetDuration (400);
@@ -565,7 +565,7 @@ namespace Evlelor.App
 			if (lp == null) {
 				return;
 			}
-			lp.LeftMargin = -(int)registrationSequence.CurrentBlock * ScreenSizeUtility.Get (640, ScreenSizeUtility.Orientatation.WIDTH);
+			lp.LeftMargin = -(int)registrationSequence.CurrentBlock * ScreenSizeUtility.Get (640, ScreenSizeUtility.Orientation.WIDTH);
 			LayoutParameters = lp;
 		}
 

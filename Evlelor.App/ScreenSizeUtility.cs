@@ -11,7 +11,7 @@ namespace Evlelor.App
 	/// </summary>
 	public static class ScreenSizeUtility
 	{
-		public enum Orientatation
+		public enum Orientation
 		{
 			WIDTH,
 			HEIGHT
@@ -30,22 +30,22 @@ namespace Evlelor.App
 			heightScale = (float)metrics.HeightPixels / designHeight;
 		}
 
-		public static int Get (int value, Orientatation orientation = Orientatation.WIDTH)
+		public static int Get (int value, Orientation orientation = Orientation.WIDTH)
 		{
 			return Get (value, 1f, orientation);
 		}
 
-		public static int Get (int value, float scale, Orientatation orientation)
+		public static int Get (int value, float scale, Orientation orientation)
 		{
 			return (int)Math.Round (value * scale * Factor (orientation));
 		}
 
-		private static float Factor (Orientatation orientation)
+		private static float Factor (Orientation orientation)
 		{
-			return orientation == Orientatation.WIDTH ? widthScale : heightScale;
+			return orientation == Orientation.WIDTH ? widthScale : heightScale;
 		}
 
-		public static void UpdateRelativePosition (View view, float scale = 1f, Orientatation orientation = Orientatation.WIDTH)
+		public static void UpdateRelativePosition (View view, float scale = 1f, Orientation orientation = Orientation.WIDTH)
 		{
 			ViewGroup.LayoutParams layoutParams = view.LayoutParameters;
 			if (layoutParams != null) {
@@ -70,7 +70,7 @@ namespace Evlelor.App
 			}
 		}
 
-		public static void UpdateRelativePositionForLinearLayout (View view, Orientatation orientation)
+		public static void UpdateRelativePositionForLinearLayout (View view, Orientation orientation)
 		{
 			UpdateRelativePosition (view, 1f, orientation);
 		}

@@ -58,8 +58,8 @@ namespace Evlelor.App
 
 			if(!this.openEventsDict.ContainsKey(view)) {
 				RelativeLayout bgLayout = view.FindViewById<RelativeLayout>(Resource.Id.shopImageBg);
-				bgLayout.LayoutParameters.Width = ScreenSizeUtility.Get(bgLayout.LayoutParameters.Width, 1f, ScreenSizeUtility.Orientatation.WIDTH);
-				bgLayout.LayoutParameters.Height = ScreenSizeUtility.Get(bgLayout.LayoutParameters.Height, 1f, ScreenSizeUtility.Orientatation.WIDTH);
+				bgLayout.LayoutParameters.Width = ScreenSizeUtility.Get(bgLayout.LayoutParameters.Width, 1f, ScreenSizeUtility.Orientation.WIDTH);
+				bgLayout.LayoutParameters.Height = ScreenSizeUtility.Get(bgLayout.LayoutParameters.Height, 1f, ScreenSizeUtility.Orientation.WIDTH);
 
 				ScreenSizeUtility.UpdateRelativePosition (shopImage);
 				ScreenSizeUtility.UpdateRelativePosition (shopBg);
@@ -72,7 +72,7 @@ namespace Evlelor.App
 			if(shopImage.ImageURL != shop.PictureListUrl) {
 				shopImage.RemoveImageFromParent ();
 				shopImage.ImageURL = shop.PictureListUrl;
-				shopImage.Radius = ScreenSizeUtility.Get (15, ScreenSizeUtility.Orientatation.WIDTH);
+				shopImage.Radius = ScreenSizeUtility.Get (15, ScreenSizeUtility.Orientation.WIDTH);
 			}
 
 
