@@ -68,7 +68,7 @@ namespace Evlelor.App
 		public event EventHandler<EventArgs> NameRegistrationStepEnterEvent;
 		public event EventHandler<EventArgs> EmailRegistrationStepEvent;
 		public event EventHandler<EventArgs> StartViewStartRegButtonEvent;
-		public event EventHandler<EventArgs> StartViewRecoveryCardButttonEvent;
+		public event EventHandler<EventArgs> StartViewRecoveryCardButtonEvent;
 		public event EventHandler<EventArgs> PPButtonEvent;
 		public event EventHandler<EventArgs> AfterFinishRegistration;
 		public event EventHandler<EventArgs> CloseButtonEvent;
@@ -173,8 +173,8 @@ namespace Evlelor.App
 				if (!CheckTimer ()) {
 					return;
 				}
-				if (StartViewRecoveryCardButttonEvent != null) {
-					StartViewRecoveryCardButttonEvent (this, EventArgs.Empty);
+				if (StartViewRecoveryCardButtonEvent != null) {
+					StartViewRecoveryCardButtonEvent (this, EventArgs.Empty);
 				}
 			};
 

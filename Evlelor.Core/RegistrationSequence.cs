@@ -19,7 +19,7 @@ namespace Evlelor.Core
 		event EventHandler<EventArgs> NameRegistrationStepEnterEvent;
 		event EventHandler<EventArgs> EmailRegistrationStepEvent;
 		event EventHandler<EventArgs> StartViewStartRegButtonEvent;
-		event EventHandler<EventArgs> StartViewRecoveryCardButttonEvent;
+		event EventHandler<EventArgs> StartViewRecoveryCardButtonEvent;
 		event EventHandler<EventArgs> PPButtonEvent;
 		event EventHandler<EventArgs> CloseButtonEvent;
 		event EventHandler<EventArgs> RecoveryCardButtonEvent;
@@ -92,7 +92,7 @@ namespace Evlelor.Core
 				this.CurrentView.StartRegistration();
 			};
 
-			CurrentView.StartViewRecoveryCardButttonEvent += (object sender, EventArgs e) => 
+			CurrentView.StartViewRecoveryCardButtonEvent += (object sender, EventArgs e) => 
 			{
 				ClientService.ClientRegStatus = ClientRegStatus.CARD_CONFIRMATION;
 				this.CurrentBlock = Block.Phone;

@@ -22,7 +22,7 @@ namespace Evlelor.Tests
 			public event EventHandler<EventArgs> NameRegistrationStepEnterEvent;
 			public event EventHandler<EventArgs> EmailRegistrationStepEvent;
 			public event EventHandler<EventArgs> StartViewStartRegButtonEvent;
-			public event EventHandler<EventArgs> StartViewRecoveryCardButttonEvent;
+			public event EventHandler<EventArgs> StartViewRecoveryCardButtonEvent;
 			public event EventHandler<EventArgs> PPButtonEvent;
 			public event EventHandler<EventArgs> CloseButtonEvent;
 			public event EventHandler<EventArgs> RecoveryCardButtonEvent;
@@ -36,7 +36,7 @@ namespace Evlelor.Tests
 			public string Coupon { get; set; }
 
 			public void StartRegistrationPressed () { StartViewStartRegButtonEvent (this, EventArgs.Empty); }
-			public void RecoverCardPressed () { StartViewRecoveryCardButttonEvent (this, EventArgs.Empty); }
+			public void RecoverCardPressed () { StartViewRecoveryCardButtonEvent (this, EventArgs.Empty); }
 			public void SwitchPressed () { RecoveryCardButtonEvent (this, EventArgs.Empty); }
 			public void BackFromSmsPressed () { BackFromSMSButtonEvent (this, EventArgs.Empty); }
 			public void PolicyPressed () { PPButtonEvent (this, EventArgs.Empty); }
