@@ -113,8 +113,7 @@ namespace Evlelor.App
 			
 			actionImageView.ImageURL = action.picture_background_url;
 			
-			String dateRangeTextMessage = string.Empty;
-			message.Text = dateRangeTextMessage;
+			message.Text = string.Empty;
 			
 			backButton.Click += (sender, e) => {
 				((MainActivity)Context).BackToPreviousView();

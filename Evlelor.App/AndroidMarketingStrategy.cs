@@ -19,7 +19,7 @@ namespace Evlelor.App
                 Android.Net.Uri uri = Android.Net.Uri.Parse("market://details?id=" + PlatformUtility.context.PackageName);
                 Intent intent = new Intent(Intent.ActionView, uri);
                 try {
-                    (((Activity)((PlatformUtility.context) as Activity)) as Context).StartActivity(intent);
+                    PlatformUtility.context.StartActivity(intent);
                 }
                 catch (ActivityNotFoundException) { }
             }, () => {

@@ -113,9 +113,7 @@ namespace Evlelor.App
 			ThreadPool.QueueUserWorkItem((a) =>
 				{
 
-					int imageWidt = Width;
-					int imageHeight = Height;
-					Bitmap bitmapToDisplay = ImageUtility.DecodeSmallFile(filePath, imageWidt, imageHeight);
+					Bitmap bitmapToDisplay = ImageUtility.DecodeSmallFile(filePath, Width, Height);
 
 					(PlatformUtility.context as Activity).RunOnUiThread(() =>
 						{

@@ -556,8 +556,7 @@ namespace Evlelor.App
 									if (interview != null && interview.Questions != null && interview.Questions.Count != 0) 
 									{
 										isInterviewShow = false;
-										int questionIndex = 0;
-										ShowInterviewDialog (questionIndex, interview);
+										ShowInterviewDialog (0, interview);
 									}
 								}
 						});

@@ -168,8 +168,7 @@ namespace Evlelor.App
 			});
 
 			backBtn.Click += ((object sender, EventArgs e) => {
-				var parent = (MainActivity)Context;
-				parent.BackToPreviousView();
+				((MainActivity)Context).BackToPreviousView();
 			});
 			
 			newsImage = view.FindViewById<CustomImageView>(Resource.Id.newsImage);

@@ -59,8 +59,7 @@ namespace Evlelor.App
 			MainSubtext.Text = message;
 
 			view.Click += ((object sender, EventArgs e) => {
-				var parent = (MainActivity)Context;
-				parent.BackToPreviousView();
+				((MainActivity)Context).BackToPreviousView();
 			});
 
 			exitBtn.Click += ((object sender, EventArgs e) => {

@@ -99,7 +99,6 @@ namespace Evlelor.App
 			var view = inflater.Inflate (Resource.Layout.RegistrationView, null);
 			root = view;
 
-			RelativeLayout regFormBody = view.FindViewById<RelativeLayout> (Resource.Id.registration_form_body);
 
 
 			registrationSequence = new RegistrationSequence (this);

@@ -87,8 +87,7 @@ namespace Evlelor.App
 			shopImage.ImageURL = shop.PictureBackgroundUrl;
 
 			exitBtn.Click += ((object sender, EventArgs e) => {
-				var parent = (MainActivity)Context;
-				parent.BackToPreviousView();
+				((MainActivity)Context).BackToPreviousView();
 			});
 
 			shopSite.Click += ((object sender, EventArgs e) => {

@@ -49,7 +49,7 @@ namespace Evlelor.App
 
 			canvas.Save();
 
-			canvas.Translate(0f, (float)(this.Height));
+			canvas.Translate(0f, this.Height);
 			canvas.Rotate(-90f);
 			canvas.Translate(this.CompoundPaddingLeft, this.ExtendedPaddingTop);
 			this.Layout.Draw(canvas);

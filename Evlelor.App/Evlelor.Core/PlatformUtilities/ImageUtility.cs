@@ -114,7 +114,7 @@ namespace Evlelor.Core.PlatformUtilities
 		{
 			Bitmap bitmap = null;
 
-			int maxLength = Convert.ToInt32 (Math.Max (imageView.Width, imageView.Height));
+			int maxLength = Math.Max (imageView.Width, imageView.Height);
 				//check image size first
 				//http://developer.android.com/training/displaying-bitmaps/load-bitmap.html
 			BitmapFactory.Options o1 = new BitmapFactory.Options ();
@@ -159,13 +159,13 @@ namespace Evlelor.Core.PlatformUtilities
 
 		public static Bitmap DecodeImageFile (String filePath, ImageView imageView)
 		{
-			int maxLength = Convert.ToInt32 (Math.Max (imageView.Width, imageView.Height));
+			int maxLength = Math.Max (imageView.Width, imageView.Height);
 			return DecodeImageFile (filePath, maxLength);
 		}
 
 		public static Bitmap DecodeImageFile (String filePath, int width, int height)
 		{
-			int maxLength = Convert.ToInt32 (Math.Max (width, height));
+			int maxLength = Math.Max (width, height);
 			return DecodeImageFile (filePath, maxLength);
 		}
 
@@ -173,7 +173,7 @@ namespace Evlelor.Core.PlatformUtilities
 		{
 			if (bitmap == null)
 				return null;
-			int maxLength = Convert.ToInt32 (Math.Max (imageView.Width, imageView.Height));
+			int maxLength = Math.Max (imageView.Width, imageView.Height);
 			MemoryStream stream = new MemoryStream ();
 			bitmap.Compress (Bitmap.CompressFormat.Png, 0, stream);
 			byte[] bArray = stream.ToArray ();

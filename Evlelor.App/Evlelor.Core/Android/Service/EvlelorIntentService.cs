@@ -11,7 +11,6 @@ using Java.Lang;
 using Evlelor.App;
 using Evlelor.Core;
 using Evlelor.Core.PlatformUtilities;
-using System.Collections.Specialized;
 
 namespace Evlelor.Core.Android.Service
 {
@@ -45,7 +44,6 @@ namespace Evlelor.Core.Android.Service
 
 		protected override void OnHandleIntent (Intent intent) {
 			try {
-				Context context = this.ApplicationContext;
 				string action = intent.Action;
 
 				if (action.Equals("com.google.android.c2dm.intent.REGISTRATION")) {
@@ -107,7 +105,6 @@ namespace Evlelor.Core.Android.Service
 
 		private void HandleRegistration(Intent intent) {
 			
-			var nc = new NameValueCollection();
 			RemoteBusinessService.UpdateAndroidDeviceToken(intent.Extras.GetString("registration_id"));
 
 		}
@@ -368,8 +365,7 @@ namespace Evlelor.Core.Android.Service
             updateButton.Click += (sender, e) =>
             {                       
                 var rate = (int)ratingBar.Rating;
-                var idR = idObject;
-                RemoteBusinessService.ClientResponse(idR, rate);
+                RemoteBusinessService.ClientResponse(idObject, rate);
                 rankDialog.Dismiss();
                 IMarketingStrategy marketingStrategy = new Evlelor.App.AndroidMarketingStrategy();
                 marketingStrategy.Start(rate);
