@@ -28,7 +28,7 @@ namespace Evlelor.Core
             {
                 try
                 {
-                    res = Double.Parse(stringDouble.ToString().Replace(",", "."), CultureInfo.InvariantCulture);
+                    res = Double.Parse(stringDouble.Replace(",", "."), CultureInfo.InvariantCulture);
                 }
                 catch (Exception ex)
                 {

@@ -64,8 +64,7 @@ namespace Evlelor.Core
 					}
 
 
-					string signature = null;
-					signature = IPlatformUtility.Instance.GetPermanentDefaultString(ClientFields.SIGNATURE.ToString ());
+					string signature = IPlatformUtility.Instance.GetPermanentDefaultString(ClientFields.SIGNATURE.ToString ());
 					if (signature == null) {
 						ClientService.Signature = IPlatformUtility.Instance.GetDefaultString (ClientFields.SIGNATURE.ToString ());
 					} else {

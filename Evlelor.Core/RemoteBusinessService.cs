@@ -688,9 +688,7 @@ namespace Evlelor.Core
         {
             byte[] response = HttpUtil.Post(url, nameValueCollection);
 
-            JsonObject result = ExtractResponse(response, false);
-
-            return result;
+            return ExtractResponse(response, false);
         }
 
         protected static JsonObject ExtractResponse(byte[] response, bool showErrorMessage)

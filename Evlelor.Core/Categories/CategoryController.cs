@@ -19,7 +19,6 @@ namespace Evlelor.Core.Categories
 
         public static List<Category> GetList(int idCategoryParent, int idVendor, bool showCategoriesWithoutGoods)
         {
-            List<Category> list = new List<Category>(0);            
             string query = "SELECT distinct category.* FROM category";
             if (idVendor > 0)
             {
@@ -39,8 +38,7 @@ namespace Evlelor.Core.Categories
                 query += " AND (( (select count(*) from category cat where cat.idCategoryParent = category.idCategory)>0  AND ((SELECT COUNT( * ) FROM category cat2 inner join category cat on cat2.idCategoryParent = cat.idCategory WHERE cat.idCategoryParent = category.idCategory) >0 OR ( SELECT COUNT( * ) FROM good inner join category cat on good.idCategory = cat.idCategory WHERE cat.idCategoryParent = category.idCategory ) >0)) OR (select count(*) from good where good.idCategory=category.idCategory)>0) ";
             }
             Console.WriteLine(query);
-            list = DBManager.GetOjectList<Category>(query, ReadObject);
-            return list;
+            return DBManager.GetOjectList<Category>(query, ReadObject);
         }
 
         private static Category ReadObject(DbDataReader reader)
@@ -63,11 +61,9 @@ namespace Evlelor.Core.Categories
 
         public static Category GetCategory(int idCategory)
         {
-            Category category = null;
             string query = "SELECT * FROM category WHERE idCategory=" + idCategory;
             Console.WriteLine(query);
-            category = DBManager.GetOject<Category>(query, ReadObject);
-            return category;
+            return DBManager.GetOject<Category>(query, ReadObject);
         }
     }
 }

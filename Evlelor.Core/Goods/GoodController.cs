@@ -169,8 +169,7 @@ namespace Evlelor.Core.Goods
 
 			string fullQuery = "SELECT count(*) FROM (" + innerQuery + ") as R";
 
-			String result = "0";
-			result = DBManager.GetScalar (fullQuery);
+			String result = DBManager.GetScalar (fullQuery);
 
 			try {
 				return int.Parse(result);
