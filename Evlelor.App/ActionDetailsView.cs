@@ -162,7 +162,7 @@ namespace Evlelor.App
                     ClientService.ClientRegStatus = ClientRegStatus.PRIVACY_POLICY;
                  
 		  			RegistrationView registrationView = new RegistrationView(PlatformUtility.context);
-		  			ClientService.CleintRegistrationStep = 6;
+		  			ClientService.CleintRegistrationStep = (int)Block.PrivacyPolicy;
 		  			registrationView.AfterFinishRegistration += delegate(object regSender, EventArgs regArgs)
 		  			{ 
 						((MainActivity)PlatformUtility.context).BackToPreviousView();

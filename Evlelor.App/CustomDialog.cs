@@ -33,7 +33,7 @@ namespace Evlelor.App {
 					}
 				});
 			}
-			Core.Synchronizer.ModalDialogsLock.TryEnterWriteLock (-1);
+			Core.Synchronizer.ModalDialogsLock.TryEnterWriteLock (System.Threading.Timeout.Infinite);
 			alert.Show ().CancelEvent += (s, e1) => { if (Evlelor.Core.Synchronizer.ModalDialogsLock.IsWriteLockHeld) Evlelor.Core.Synchronizer.ModalDialogsLock.ExitWriteLock (); };
          }
 
@@ -51,7 +51,7 @@ namespace Evlelor.App {
 			if (okAction != null) {
 				okAction.Invoke ();
 			}});
-         Core.Synchronizer.ModalDialogsLock.TryEnterWriteLock(-1);
+         Core.Synchronizer.ModalDialogsLock.TryEnterWriteLock(System.Threading.Timeout.Infinite);
          alert.Show().CancelEvent += (s, e) => { if (Evlelor.Core.Synchronizer.ModalDialogsLock.IsWriteLockHeld) Evlelor.Core.Synchronizer.ModalDialogsLock.ExitWriteLock (); };
         }
     }

@@ -391,7 +391,7 @@ namespace Evlelor.App
 
 					if (AddTimeToQuery == 1000)
 					{
-						Evlelor.Core.Synchronizer.ModalDialogsLock.TryEnterWriteLock(-1);
+						Evlelor.Core.Synchronizer.ModalDialogsLock.TryEnterWriteLock(System.Threading.Timeout.Infinite);
 						this.RunOnUiThread(() =>
 						{
 							loadingView.SetMessage(title);
@@ -437,7 +437,7 @@ namespace Evlelor.App
 					
 						new System.Threading.Thread(new System.Threading.ThreadStart(RegisterClient)).Start();
 					});
-					Evlelor.Core.Synchronizer.ModalDialogsLock.TryEnterWriteLock(-1);
+					Evlelor.Core.Synchronizer.ModalDialogsLock.TryEnterWriteLock(System.Threading.Timeout.Infinite);
 					alert.Show().CancelEvent += (s, e) => { if (Evlelor.Core.Synchronizer.ModalDialogsLock.IsWriteLockHeld) Evlelor.Core.Synchronizer.ModalDialogsLock.ExitWriteLock(); };
 				});
 
@@ -536,7 +536,7 @@ namespace Evlelor.App
 									RegistrationView registrationView = new RegistrationView (this);
 
 									// Set phone registred step
-									ClientService.CleintRegistrationStep = 6;	// phone registered
+									ClientService.CleintRegistrationStep = (int)Block.PrivacyPolicy;	// phone registered
 									registrationView.AfterFinishRegistration += (regSender, regArgs) => {
 										((MainActivity)Evlelor.Core.PlatformUtilities.PlatformUtility.context).BackToPreviousView();
 											SetAsWorkView (CardView.Instance);

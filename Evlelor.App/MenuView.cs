@@ -76,7 +76,7 @@ namespace Evlelor.App
 							Core.ClientService.ClientRegStatus = Core.ClientRegStatus.PRIVACY_POLICY;
 
 							RegistrationView registrationController = new RegistrationView(Core.PlatformUtilities.PlatformUtility.context);
-							Core.ClientService.CleintRegistrationStep = 6;
+							Core.ClientService.CleintRegistrationStep = (int)Core.Block.PrivacyPolicy;
 							registrationController.AfterFinishRegistration += delegate(object regSender, EventArgs regArgs) {
 								((MainActivity)Core.PlatformUtilities.PlatformUtility.context).BackToPreviousView();
 								MenuView.GoTo(barcodeController);

@@ -272,7 +272,7 @@ namespace Evlelor.App
 				if (ModalDialogsLock.IsWriteLockHeld) ModalDialogsLock.ExitWriteLock();
 			});
 
-			ModalDialogsLock.TryEnterWriteLock(-1);
+			ModalDialogsLock.TryEnterWriteLock(System.Threading.Timeout.Infinite);
 
 			alert.Show ().CancelEvent += (s, e) => { if (ModalDialogsLock.IsWriteLockHeld) ModalDialogsLock.ExitWriteLock(); };
 		}

@@ -132,7 +132,7 @@ namespace Evlelor.App
 					if(Core.Synchronizer.ModalDialogsLock.IsWriteLockHeld)
 						Core.Synchronizer.ModalDialogsLock.ExitWriteLock();
 				});
-			Core.Synchronizer.ModalDialogsLock.TryEnterWriteLock(-1);
+			Core.Synchronizer.ModalDialogsLock.TryEnterWriteLock(System.Threading.Timeout.Infinite);
 			alert.Show().CancelEvent += (s, e) => { if(Core.Synchronizer.ModalDialogsLock.IsWriteLockHeld) Core.Synchronizer.ModalDialogsLock.ExitWriteLock(); };
 		}
 		
