@@ -33,14 +33,14 @@ namespace Evlelor.Core
 						var tmpData = (JsonObject)JsonValue.Parse (review_info);
 
 						if (tmpData != null) {
-							string message = (string)tmpData ["title"];
-							string postText = (string)tmpData ["message"];
+							string title = (string)tmpData ["title"];
+							string message = (string)tmpData ["message"];
 							string okBut = (string)tmpData ["ok"];
 							string cancelBut = (string)tmpData ["cancel"];
 							int minPointForShow;
 							int.TryParse ((string)tmpData ["from_point"], out minPointForShow);
 							if (currentGrade >= minPointForShow) {
-								GoToStore (message, postText, okBut, cancelBut, string.Empty);
+								GoToStore (title, message, okBut, cancelBut, string.Empty);
 							}
 						}
 					} catch (Exception ex) {

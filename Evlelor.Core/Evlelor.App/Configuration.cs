@@ -41,7 +41,7 @@ namespace Evlelor.App
 			SyncParser.FILTERED_FEED_URL = MAIN_LINK + "/feed/sync/changedFilteredData.php?db_version={0}&idClient={1}";
 			CoreImageUtility.PICTURE_URL_PATTERN = MAIN_LINK + "/image/evlelor/small.php?targetWidth={1}&path={0}";
 
-			ServicePointManager.ServerCertificateValidationCallback = AcceptAllCertifications;
+			ServicePointManager.ServerCertificateValidationCallback = AcceptValidCertificates;
 
 			VersionInit ();
 
@@ -93,7 +93,7 @@ namespace Evlelor.App
 			}
 		}
 
-		public static bool AcceptAllCertifications (object sender, X509Certificate certification, X509Chain chain,
+		public static bool AcceptValidCertificates (object sender, X509Certificate certification, X509Chain chain,
 		                                            SslPolicyErrors sslPolicyErrors)
 		{
 			return sslPolicyErrors == SslPolicyErrors.None;
